@@ -1,0 +1,8 @@
+namespace ReportContentManaging.Report.ItemsTree
+{
+	/// <summary>
+	/// Делегат, используемый для контейнера всплывающей панели,
+	/// отображающей список элементов отчета
+	/// </summary>
+	public delegate void NodeUnregisteringDelegate(NodeTreeViewControl sender, NodeUnregisteringEventArgs e);
+}

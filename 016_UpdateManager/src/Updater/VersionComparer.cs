@@ -1,0 +1,42 @@
+namespace UpdateManager.Updater
+{
+    /// <summary>
+    /// Выполняет сравнение версий
+    /// </summary>
+    public class VersionComparer
+    {
+        /// <summary>
+        /// Сравнивает версии
+        /// </summary>
+        /// <param name="version1">Первая версия</param>
+        /// <param name="version2">Вторая версия</param>
+        /// <returns>
+        /// 0 - если версии равны
+        /// 1 - если version1 новее version2
+        /// -1 - если version1 старее version2
+        /// </returns>
+        public static int Compare(string version1, string version2)
+        {
+            string[] v1 = version1.Split('.');
+            string[] v2 = version2.Split('.');
+
+            for (int i = 0; i < v1.Length; i++)
+            {
+                if (int.Parse(v1[i]) > int.Parse(v2[i]))
+                {
+                    // v1 новее v2
+                    return 1;
+                }
+                else
+                {
+                    if (int.Parse(v1[i]) < int.Parse(v2[i]))
+                    {
+                        // v2 новее v1
+                        return -1;
+                    }
+                }
+            }
+            return 0;
+        }
+    }
+}
