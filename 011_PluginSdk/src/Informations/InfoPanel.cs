@@ -79,7 +79,7 @@ namespace PluginSdk.Informations
             // 
             // imlDisplayedImages
             // 
-            this.imlDisplayedImages.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imlDisplayedImages.ImageStream")));
+            this.imlDisplayedImages.Images.AddStrip((System.Drawing.Image)(resources.GetObject("imlDisplayedImages.ImageStrip")));
             this.imlDisplayedImages.TransparentColor = System.Drawing.Color.Transparent;
             this.imlDisplayedImages.Images.SetKeyName(0, "info");
             this.imlDisplayedImages.Images.SetKeyName(1, "Alert");

@@ -9,7 +9,7 @@ namespace LANLALOR.CodeAPI.DBReferences.UIControls
     /// Context menu that hosts the reference tree with OK and Cancel buttons. Both buttons close
     /// the popup.
     /// </summary>
-    public class ReferencePopupMenu : ContextMenuStrip
+    public class ReferencePopupMenu : ContextMenuStrip, LANLALOR.CodeAPI.DBControls.Providers.IReferenceRequirer
     {
         private readonly ucReferenceControl ucReference = null;
 

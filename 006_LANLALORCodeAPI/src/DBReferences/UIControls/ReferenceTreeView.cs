@@ -11,7 +11,7 @@ namespace LANLALOR.CodeAPI.DBReferences.UIControls
 	/// <summary>
 	/// Summary description for ReferenceTreeView.
 	/// </summary>
-	public class ReferenceTreeView : SIL.FieldWorks.Common.Controls.TriStateTreeView
+	public class ReferenceTreeView : SIL.FieldWorks.Common.Controls.TriStateTreeView, LANLALOR.CodeAPI.DBControls.Providers.IReferenceRequirer
 	{
 		#region private data
 

@@ -33,6 +33,7 @@ namespace LANLALOR.CodeAPI.DBReferences.UIControls
             this.components = new System.ComponentModel.Container();
             this.trvReference = new ReferenceTreeView();
             this.btnOk = new System.Windows.Forms.Button();
+            this.btnCancel = new System.Windows.Forms.Button();
             this.btnDeselectAll = new System.Windows.Forms.Button();
             this.btnSelectAll = new System.Windows.Forms.Button();
             this.SuspendLayout();
@@ -43,13 +44,21 @@ namespace LANLALOR.CodeAPI.DBReferences.UIControls
             this.trvReference.Size = new System.Drawing.Size(315, 484);
             this.trvReference.TabIndex = 0;
             this.btnOk.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnOk.Location = new System.Drawing.Point(249, 3);
+            this.btnOk.Location = new System.Drawing.Point(173, 3);
             this.btnOk.Name = "btnOk";
             this.btnOk.Size = new System.Drawing.Size(70, 23);
             this.btnOk.TabIndex = 6;
             this.btnOk.Text = "Ok";
             this.btnOk.UseVisualStyleBackColor = true;
             this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
+            this.btnCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnCancel.Location = new System.Drawing.Point(249, 3);
+            this.btnCancel.Name = "btnCancel";
+            this.btnCancel.Size = new System.Drawing.Size(70, 23);
+            this.btnCancel.TabIndex = 7;
+            this.btnCancel.Text = "Cancel";
+            this.btnCancel.UseVisualStyleBackColor = true;
+            this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
             this.btnDeselectAll.Location = new System.Drawing.Point(101, 3);
             this.btnDeselectAll.Name = "btnDeselectAll";
             this.btnDeselectAll.Size = new System.Drawing.Size(98, 23);
@@ -66,6 +75,7 @@ namespace LANLALOR.CodeAPI.DBReferences.UIControls
             this.btnSelectAll.Click += new System.EventHandler(this.btnSelectAll_Click);
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnOk);
             this.Controls.Add(this.btnDeselectAll);
             this.Controls.Add(this.btnSelectAll);
@@ -79,6 +89,7 @@ namespace LANLALOR.CodeAPI.DBReferences.UIControls
 
         public ReferenceTreeView trvReference;
         private System.Windows.Forms.Button btnOk;
+        private System.Windows.Forms.Button btnCancel;
         private System.Windows.Forms.Button btnDeselectAll;
         private System.Windows.Forms.Button btnSelectAll;
     }

@@ -28,6 +28,13 @@ namespace LANLALOR.CodeAPI.DBReferences.UIControls
 			}
 		}
 
+		private void btnCancel_Click(object sender, EventArgs e)
+		{
+			// Hides the hosting container, which in the popup is the menu's host item or strip. It
+			// needs a parent to exist.
+			Parent.Visible = false;
+		}
+
 		private void btnOk_Click(object sender, EventArgs e)
 		{
 			// The null check keeps a click with no subscribers from throwing.
