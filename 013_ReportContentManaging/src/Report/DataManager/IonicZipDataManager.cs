@@ -8,8 +8,6 @@ using System.Xml.Serialization;
 using Ionic.Zip;
 using Ionic.Zlib;
 using PluginInterfaces.Common;
-using PluginInterfaces.UnifiedReport;
-using PluginSdk.Model;
 using PluginSdk.Persistance;
 using PluginSdk.Tools;
 using ReportContentManaging.Report.DataManager.Helpers;
@@ -310,19 +308,15 @@ namespace ReportContentManaging.Report.DataManager
 		}
 
 		/// <summary>
-		/// Returns null unless exactly one entry in this subfolder matches. The caller then owns
+		/// Returns null unless the entry exists in this subfolder. The caller then owns
 		/// the returned stream, which is positioned at 0.
 		/// </summary>
 		private Stream readZipStream(string fileName)
 		{
-			var entries = zip.SelectEntries(fileName, _subfolderFullPath);
-			if (entries.Count != 1)
+			var entry = zip[getZipFullPath(fileName)];
+			if (entry == null)
 				return null;
 
-			var enumerator = entries.GetEnumerator();
-			enumerator.MoveNext();
-
-			var entry = enumerator.Current;
 			var result = new MemoryStream();
 
 			entry.Extract(result);
@@ -664,9 +658,9 @@ namespace ReportContentManaging.Report.DataManager
 			if (string.IsNullOrEmpty(folderName))
 				folderName = "Folder";
 
-			// An entry with a trailing "/" marks a folder, so a folder name is unique only against
-			// existing folder entries.
-			return CommonTools.GetUniqueName(folderName, name => zipEntryPresent(name + '/'));
+			// Taken when a folder entry exists or a registered child already uses the name.
+			return CommonTools.GetUniqueName(folderName, name => zipEntryPresent(name + '/') ||
+				_dataManagersWithFolder.Values.Any(v => string.Equals(v, name, StringComparison.OrdinalIgnoreCase)));
 		}
 		
 		public override bool ChildDataManagerPresent(string dataManagerId)

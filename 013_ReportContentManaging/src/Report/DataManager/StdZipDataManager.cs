@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Packaging;
+using System.Linq;
 using System.Xml.Serialization;
 using PluginInterfaces.Common;
 using PluginSdk.Persistance;
@@ -564,8 +565,9 @@ namespace ReportContentManaging.Report.DataManager
                 baseName = "Folder";
 
 
-           // A folder name counts as taken only when a part with exactly that name exists.
-           return CommonTools.GetUniqueName(baseName, name => _zip.PartExists(getPartUri(name)));
+           // A folder name counts as taken when a part with that name exists or a registered child uses it.
+           return CommonTools.GetUniqueName(baseName, name => _zip.PartExists(getPartUri(name)) ||
+               _dataManagersWithFolder.Values.Any(v => string.Equals(v, name, StringComparison.OrdinalIgnoreCase)));
         }
 
         public override bool ChildDataManagerPresent(string dataManagerId)

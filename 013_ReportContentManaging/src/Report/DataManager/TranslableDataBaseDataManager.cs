@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.IO;
 using DBStoreInterfaces;
 using PluginInterfaces.Common;
-using PluginInterfaces.UnifiedReport;
 using ReportContentManaging.Report.DataManager.Helpers;
 
 namespace ReportContentManaging.Report.DataManager

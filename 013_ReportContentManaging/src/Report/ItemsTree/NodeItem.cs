@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Diagnostics;
-using PluginInterfaces.XmlSerialization.Tools;
 using ReportContentManaging.Report.DataManager;
 using PluginInterfaces.Common;
 using System.Drawing;

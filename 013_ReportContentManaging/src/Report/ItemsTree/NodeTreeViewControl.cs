@@ -608,13 +608,13 @@ namespace ReportContentManaging.Report.ItemsTree
 			// Событие
 			FireNodeUnregistering(node, removing);
 
-			// Объект мог уже находиться в процессе освобождения ресурсов
-			if (!this.Disposing)
+			// Объект мог уже находиться в процессе освобождения ресурсов (под Mono Disposing уже сброшен, а IsDisposed установлен)
+			if (!this.Disposing && !this.IsDisposed)
 			{
 				// Удаление картинки
 				UnsetTreeNodeImage(_treeNodes[node]);
 				// Удаление вершины из экранного представления
-				tv.Nodes.Remove(_treeNodes[node]);
+				_treeNodes[node].Remove();
 
 				// Удаление вершины из словаря
 				_treeNodes.Remove(node);
