@@ -12,5 +12,15 @@ namespace WebReportDataManaging.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8091/DataManagerService.asmx")]
+        public string WebReportDataManaging_DataManagerService_Service {
+            get {
+                return ((string)(this["WebReportDataManaging_DataManagerService_Service"]));
+            }
+        }
     }
 }
