@@ -450,7 +450,7 @@ namespace LANLALOR.CodeAPI.DBControls
                 }
                 else if (enm.Key is ComboBox)
                 {
-                    DBObject[enm.Value.ToString()] = ((ComboBox) enm.Key).SelectedValue;
+                    DBObject[enm.Value.ToString()] = ((ComboBox) enm.Key).SelectedValue ?? Convert.DBNull;
                 }
                 else if (enm.Key is NumericUpDown)
                 {

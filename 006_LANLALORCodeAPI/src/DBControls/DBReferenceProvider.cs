@@ -115,7 +115,7 @@ namespace LANLALOR.CodeAPI.DBControls
         void DBTextBoxReference_ValueChanged(object sender, EventArgs e)
         {
             DBTextBoxReference s = (DBTextBoxReference)sender;
-            if (s.Value != null)
+            if (s.Value != null && !Convert.IsDBNull(s.Value))
             {
                 // Until the source is loaded the text is left alone; an unknown value makes the
                 // indexer throw or return null.

@@ -48,7 +48,8 @@ namespace LANLALOR.CodeAPI.DBControls
 
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
-			if (_validCharacters.Length > 0 && !char.IsControl(e.KeyChar) && _validCharacters.IndexOf(e.KeyChar) < 0)
+			char c = CharacterCasing == CharacterCasing.Upper ? char.ToUpper(e.KeyChar) : CharacterCasing == CharacterCasing.Lower ? char.ToLower(e.KeyChar) : e.KeyChar;
+			if (_validCharacters.Length > 0 && !char.IsControl(c) && _validCharacters.IndexOf(c) < 0)
 				e.Handled = true;
 			base.OnKeyPress(e);
 		}

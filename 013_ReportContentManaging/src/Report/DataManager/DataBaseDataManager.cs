@@ -257,10 +257,8 @@ namespace ReportContentManaging.Report.DataManager
 				connection.Open();
 				SqlCommand cmd = GetInsertCommand(streamId);
 				cmd.Connection = connection;
-				// The insert sits inside Debug.Assert, and Debug.Assert calls are compiled away in
-				// Release builds, so there the row is never inserted. Keep the call outside the
-				// assert when changing this.
-				System.Diagnostics.Debug.Assert(cmd.ExecuteNonQuery() == 1);
+				int inserted = cmd.ExecuteNonQuery();
+				System.Diagnostics.Debug.Assert(inserted == 1);
 			}
 		}
 
@@ -554,9 +552,8 @@ namespace ReportContentManaging.Report.DataManager
 				{
 					cmd.Connection = connection;
 					cmd.Connection.Open();
-					// The insert runs only inside Debug.Assert and is dropped in Release builds,
-					// so the following lookup then throws "not found".
-					System.Diagnostics.Debug.Assert(cmd.ExecuteNonQuery() == 1);
+					int inserted = cmd.ExecuteNonQuery();
+					System.Diagnostics.Debug.Assert(inserted == 1);
 				}
 			}
 			return GetChildDataManager(dataManagerId);
@@ -580,9 +577,8 @@ namespace ReportContentManaging.Report.DataManager
 				{
 					cmd.Connection = connection;
 					cmd.Connection.Open();
-					// The delete runs only inside Debug.Assert, so Release builds leave the
-					// child's registration row in place.
-					System.Diagnostics.Debug.Assert(cmd.ExecuteNonQuery() == 1);
+					int removed = cmd.ExecuteNonQuery();
+					System.Diagnostics.Debug.Assert(removed == 1);
 				}
 			}
 		}
