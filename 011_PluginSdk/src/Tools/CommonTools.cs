@@ -27,7 +27,7 @@ namespace PluginSdk.Tools
         /// <summary>
         /// Date plus version, e.g. "2020-01-31 v1.2.3"; a null version gives the date alone.
         /// </summary>
-        public static string GetDateVersionPrefix(DateTime date, Version version)
+        public static string GetDateVersionPrefix(DateTime date, Version version = null)
         {
             string d = date.ToString("yyyy-MM-dd");
             string v = version == null ? string.Empty : " v" + version;

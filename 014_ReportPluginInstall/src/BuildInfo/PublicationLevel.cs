@@ -20,6 +20,10 @@ namespace ReportPluginInstall.BuildInfo
         /// </summary>
         Internal,
 
+        // Публикация по умолчанию (Release) берет проекты уровня не ниже своего, поэтому новый проект (Normal) в нее попадает
+        Release,
+        Normal,
+
         /// <summary>
         /// Публичный релиз
         /// </summary>
