@@ -22,7 +22,7 @@ namespace ProjectFramework.ModulesStoring
         private const string DescriptorFileName = "Elements.xml";
 
         /// <summary>
-        /// Loading the descriptor must come before the background cleanup, because the cleanup
+        /// Loading the descriptor must come before the trash cleanup, because the cleanup
         /// keeps only folders listed in the loaded elements.
         /// </summary>
         public ElementsStoreManager(string rootDirectory)
@@ -76,14 +76,14 @@ namespace ProjectFramework.ModulesStoring
 
         private void RunBackgroundTrashClean()
         {
-            // Cleanup runs on a pool thread while the caller may already be installing; a folder
-            // created by an install that is not yet added to the list can be removed as trash.
-            ThreadPool.QueueUserWorkItem(CollectTrashFunction);
+            // Runs before the constructor returns: on a pool thread it could take the folder of an
+            // install that is not yet in the list for trash.
+            CollectTrashFunction(null);
         }
 
         /// <summary>
-        /// Any failure is only traced so a locked or vanished folder never brings down the pool
-        /// thread.
+        /// Any failure is only traced so a locked or vanished folder never fails the
+        /// constructor.
         /// </summary>
         private void CollectTrashFunction(object obj)
         {

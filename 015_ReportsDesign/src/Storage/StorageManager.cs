@@ -4,7 +4,6 @@ using ReportsDesign.Storage.ReportProject;
 using ReportsDesign.Storage.References;
 using ReportsDesign.Storage.WorkControlDataDesigners;
 using ReportsDesign.Storage.WorkControls;
-using ProjectFramework.Generators;
 using ProjectFramework.Sections;
 
 namespace ReportsDesign.Storage

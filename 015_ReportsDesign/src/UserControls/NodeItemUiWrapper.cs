@@ -2,7 +2,6 @@ using System.ComponentModel;
 using ReportsDesign.Storage.ReportProject;
 using ProjectFramework.References;
 using ReportContentManaging.Report.ItemsTree;
-using ReportContentManaging.UserSettings;
 using PluginSdk.Tools;
 using System.Drawing;
 using PluginSdk.Persistance;

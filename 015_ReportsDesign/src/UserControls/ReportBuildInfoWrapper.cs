@@ -37,4 +37,10 @@ namespace ReportsDesign.UserControls
 			return BuildVersion + " - " + BuildDate.ToShortDateString();
 		}
 	}
+
+	/// <summary>
+	/// Shows a build as its ToString line in the grid, expandable to its properties.
+	/// </summary>
+	public class ReportBuildInfoWrapperTypeConverter : ExpandableObjectConverter
+	{}
 }

@@ -47,7 +47,7 @@ namespace ReportsDesign.Storage.Publications
 			_baseDirectory = baseDirectory;
 
 			// Loads the list from the XML file, or creates a new one if loading fails.
-			XmlFileStorer.LoadFromXmlFileOrCreateNew<List<PublicationContentInfo>>(PublicationsListFile, ref _publishedInfos);
+			XmlFileStorer.LoadFromXmlFileOrCreateNew<List<PublicationContentInfo>>(PublicationsListFile, out _publishedInfos);
 		}
 
 		private Version GetNextBuildVersion()

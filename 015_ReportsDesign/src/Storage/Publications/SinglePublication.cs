@@ -157,7 +157,7 @@ namespace ReportsDesign.Storage.Publications
             {
                 // The file is loaded or created only to satisfy the call; the description passed
                 // in then replaces the result, and Save writes it out.
-                XmlFileStorer.LoadFromXmlFileOrCreateNew(PublicationDescriptorFile, ref _publicationDescription );
+                XmlFileStorer.LoadFromXmlFileOrCreateNew(PublicationDescriptorFile, out _publicationDescription );
                 _publicationDescription = description;
             }
             else

@@ -7,8 +7,6 @@ using ReportsDesign.Storage.Published;
 using ProjectFramework.Common;
 using ReportsDesign.Storage.ReportProject;
 using ReportPluginInstall.BuildInfo;
-using ReportPluginInstall.PluginInstall;
-using ReportsDesign.Common;
 
 namespace ReportsDesign.Storage.Publications
 {
@@ -95,7 +93,7 @@ namespace ReportsDesign.Storage.Publications
         /// </summary>
         private void LoadPublicatedPluginsList()
         {
-            XmlFileStorer.LoadFromXmlFileOrCreateNew(_pluginsListFile, ref _publicatedPlugins);
+            XmlFileStorer.LoadFromXmlFileOrCreateNew(_pluginsListFile, out _publicatedPlugins);
 
             // Handlers are attached after loading, so items read from the file do not raise
             // ItemAdded; the loop below gives them the image manager instead.
@@ -180,7 +178,7 @@ namespace ReportsDesign.Storage.Publications
         /// <returns></returns>
         public IPublicatedPluginInfo GetPublicatedPluginInfo(string id)
         {
-            return Tools.GetElementInfo(id, _publicatedPlugins);
+            return Tools.GetElementInfo<PublicatedPluginInfo, IPublicatedPluginInfo>(id, _publicatedPlugins);
         }
 
         /// <summary>

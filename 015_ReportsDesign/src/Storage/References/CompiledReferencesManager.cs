@@ -63,7 +63,7 @@ namespace ReportsDesign.Storage.References
         /// <summary>Метод загрузки информации об скомпилированных справочниках</summary>
         private void LoadInfo()
         {
-            XmlFileStorer.LoadFromXmlFileOrCreateNew(CompiledReferencesInfoFile, ref _compiledReferencesInfo);
+            XmlFileStorer.LoadFromXmlFileOrCreateNew(CompiledReferencesInfoFile, out _compiledReferencesInfo);
         }
 
         /// <summary>Метод сохранения информации об скомпилированных справочниках</summary>

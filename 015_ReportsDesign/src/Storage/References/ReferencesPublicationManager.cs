@@ -84,7 +84,7 @@ namespace ReportsDesign.Storage.References
         /// <summary>Метод загрузки информации об опубликованных справочниках</summary>
         private void LoadInfo()
         {
-            XmlFileStorer.LoadFromXmlFileOrCreateNew(ReferencesPublicationInfoFile, ref _publicationsInfo);
+            XmlFileStorer.LoadFromXmlFileOrCreateNew(ReferencesPublicationInfoFile, out _publicationsInfo);
         }
 
         /// <summary>Метод сохранения информации об опубликованных справочниках</summary>

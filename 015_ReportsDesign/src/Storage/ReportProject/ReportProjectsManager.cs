@@ -7,7 +7,6 @@ using System.Text;
 using System.Xml.Serialization;
 using ProjectFramework.Common;
 using ProjectFramework.LinkedFiles;
-using PluginSdk.CommonDefenitions;
 using PluginSdk.Tools;
 using ReportContentManaging.Report;
 using ReportContentManaging.Tools;
@@ -74,7 +73,7 @@ namespace ReportsDesign.Storage.ReportProject
             // Loads the descriptor XML or starts an empty list when the file is missing; the event
             // handlers are attached only after loading, so loaded items are attached by the loop
             // below.
-            XmlFileStorer.LoadFromXmlFileOrCreateNew(_descriptorFile, ref _reportProjects);
+            XmlFileStorer.LoadFromXmlFileOrCreateNew(_descriptorFile, out _reportProjects);
             _reportProjects.ItemAdded += ReportProjectAdded;
             _reportProjects.ItemRemoving += ReportProjectRemoving;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using PluginSdk.Tools;
 using ProjectFramework.ModulesStoring;
 
 
@@ -8,7 +9,7 @@ namespace ReportsDesign.Storage.WorkControlDataDesigners
     ///<summary>
     /// Назначение: Информация о WorkControlDataDesignerInfo
     ///</summary> 
-    public class WorkControlDataDesignerInfo : IWorkControlDataDesignerInfo
+    public class WorkControlDataDesignerInfo : IWorkControlDataDesignerInfo, IIdentificable, IModuleStoreInfo
     {
         private string _typeIdentifier          = string.Empty;
         private string _modulesDirectory        = string.Empty;

@@ -9,18 +9,14 @@ using System.Security;
 using System.Reflection;
 using System.Windows.Forms;
 using ReportPluginInstall;
-using ReportPluginInstall.Common;
 using PluginInterfaces.Common;
 using PluginSdk.WorkControls;
 using PluginSdk.Persistance;
-using PluginSdk.Reports;
 using PluginSdk.Tools;
 using ProjectFramework.References;
 using ProjectFramework.LinkedFiles;
 using ProjectFramework.ModulesStoring;
 using ProjectFramework.Common;
-using ProjectFramework.Persistance;
-using ProjectFramework.Errors;
 
 
 
@@ -51,7 +47,7 @@ namespace ReportsDesign.Storage.WorkControls
 
 
         /// <summary>
-        /// Loading runs before the trash clean is queued, because the cleaner decides which folders
+        /// Loading runs before the trash clean, because the cleaner decides which folders
         /// to keep from the loaded list.
         /// </summary>
         public WorkControlsManager(string workControlsDirectory)
@@ -107,9 +103,9 @@ namespace ReportsDesign.Storage.WorkControls
         #region Background TrashClean
         private void RunBackgroundTrashClean()
         {
-            // The clean runs on a pool thread while the caller goes on, and it enumerates the same
-            // list that install and uninstall change, with no lock shown.
-            ThreadPool.QueueUserWorkItem(this.CollectTrashFunction);
+            // Runs before the constructor returns: on a pool thread it could take the folder of an
+            // install that is not yet in the list for trash.
+            this.CollectTrashFunction(null);
         }
 
         private void CollectTrashFunction(object obj)
@@ -163,7 +159,7 @@ namespace ReportsDesign.Storage.WorkControls
         {
             // A missing descriptor gives a new empty list; the handlers are attached after
             // loading, so items read from the file get the images manager in the loop below.
-            XmlFileStorer.LoadFromXmlFileOrCreateNew(_descriptorFile, ref _workControls);
+            XmlFileStorer.LoadFromXmlFileOrCreateNew(_descriptorFile, out _workControls);
             _workControls.ItemAdded += new KeyedListChangedDelegate<WorkControlInfo>(WorkControlAdded);
             _workControls.ItemRemoving += new KeyedListChangedDelegate<WorkControlInfo>(WorkControlRemoving);
             foreach (WorkControlInfo wcInfo in _workControls)
@@ -271,7 +267,7 @@ namespace ReportsDesign.Storage.WorkControls
 
             WorkControlInfo wcInfo = new WorkControlInfo();
             // The modules are copied before the version check, so a rejected older version can
-            // leave a new folder, which the background clean removes on a later start.
+            // leave a new folder, which the trash clean removes on a later start.
             ModulesInstaller.InstallModules(workControl, this.WorkControlsDirectory, wcAttrib.TypeIdentifier, wcInfo);
 
             // если есть такой же, старый wc, то проверим версию
@@ -372,7 +368,7 @@ namespace ReportsDesign.Storage.WorkControls
 
             _workControls.RemoveById(typeIdentifier);
             // Only the modules folder is removed here; an initial-streams folder is left for the
-            // background clean.
+            // trash clean on a later start.
             Save();
 
             // удаляем файлы модулей
