@@ -1,4 +1,3 @@
-using Exceptions;
 using ModulesCaching.Exceptions;
 using PluginInterfaces;
 using PluginSdk.Persistance;

@@ -1,9 +1,7 @@
 using System;
-using Exceptions;
 using ModulesCaching.Exceptions;
 using PluginSdk.Persistance;
 using PluginSdk.Tools;
-using Common.Xml;
 using ReportContentManaging.Tools;
 
 namespace ModulesCaching.PluginsCache
