@@ -152,8 +152,7 @@ namespace ProjectFramework.DBTools
         }
 
         /// <summary>
-        /// Throws when DATALENGTH is NULL, which covers both a NULL column value and a key with no
-        /// row.
+        /// Throws for a NULL column value (DATALENGTH is NULL) and for a key with no row (no value).
         /// </summary>
         private static int GetFileLength(string table, string keyField, string dataColumn,
             object rowId, SqlConnection connection)
@@ -166,7 +165,7 @@ namespace ProjectFramework.DBTools
             {
                 cmd.Connection.Open();
                 var res = cmd.ExecuteScalar();
-                if (Convert.IsDBNull(res))
+                if (res == null || Convert.IsDBNull(res))
                     throw new Exception("Запись не найдена!");
                 return Convert.ToInt32(res);
             }

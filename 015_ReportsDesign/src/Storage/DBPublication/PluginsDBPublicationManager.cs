@@ -386,9 +386,8 @@ namespace ReportsDesign.Storage.DBPublication
 
         private void disposeCommand(SqlCommand cmd)
         {
-            // The connection is disposed only in the translator branch; in the connection-string
-            // branch the connection opened by initCommand is not disposed here.
-            if (_commandTranslator != null)
+            // Only the connection opened by initCommand is disposed; the translator's stays its own.
+            if (_commandTranslator == null)
                 cmd.Connection.Dispose();
 
             cmd.Dispose();
