@@ -134,7 +134,7 @@ namespace UpdateManager
 
                 // A cancelled connection test becomes ConnectionAbortedByUser, which completion
                 // treats as a silent close.
-                if (WebServiceConnectionTester.TestConnection<ApplicationUpdateServiceWrapper>(_networkUpdateWorker.UpdateService, ShowInTaskbar, this, this) == ConnectionTestResult.Cancel)
+                if (WebServiceConnectionTester.TestConnection<ApplicationUpdateServiceWrapper>(_networkUpdateWorker.UpdateService, ShowInTaskbar, this, this) == ConnectionTestResult.CanceledByUser)
                     throw new ConnectionAbortedByUser("Подключение было прервано пользователем.");
 
                 _isUpdateExist = _networkUpdateWorker.IsUpdateExist();
@@ -275,8 +275,13 @@ namespace UpdateManager
                 }
         }
 
+        private bool _loaded = false;
         private void StartupForm_Load(object sender, EventArgs e)
         {
+            // Mono raises Load again when setting ShowInTaskbar recreates the handle; only the first Load starts the check.
+            if (_loaded) return;
+            _loaded = true;
+
             if (ProgramStateParams.IsBackgroundMode)
             {
                 WindowState = FormWindowState.Minimized;

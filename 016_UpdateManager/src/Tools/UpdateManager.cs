@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UpdateManager.ApplicationUpdateService;
 using UpdateManager.Tools;
 using UpdateManager.Updater;
 using UpdateManager.Updater.Enums;
@@ -25,6 +24,18 @@ namespace UpdateManager.Updater
         List<UpdateFileInfo> GetFileList();
         string GetCurrentVersion();
         string GetUpdateVersion();
+    }
+
+    /// <summary>
+    /// Файл обновления: ИД у источника, имя, относительный путь, хеш (CRC32 + 1) и режим перезаписи.
+    /// </summary>
+    public class UpdateFileInfo
+    {
+        public object FileID { get; set; }
+        public string FileName { get; set; }
+        public string Path { get; set; }
+        public long Hash { get; set; }
+        public FileOverrideMode OverrideMode { get; set; }
     }
 }
 

@@ -69,7 +69,7 @@ namespace UpdateManager.Updater.UpdateWorkers
             for (int j = 0; j < files.Length; j++)
             {
                 UpdateFileInfo fileInfo = new UpdateFileInfo();
-                fileInfo.FileID = files[j].Replace(WorkFolder, "").Trim('\\');
+                fileInfo.FileID = files[j].Replace(WorkFolder, "").Trim(Path.DirectorySeparatorChar);
                 fileInfo.FileName = Path.GetFileName(files[j]);
                 // For a file at the root of WorkFolder this yields an empty string.
                 fileInfo.Path = Path.GetDirectoryName(fileInfo.FileID.ToString());

@@ -6,7 +6,6 @@ namespace UpdateManager.Updater.UpdateWorkers
     using System.Net;
     using System.IO;
     using System.IO.Compression;
-    using ApplicationUpdateService;
     using Tools;
     using Enums;
     using Exceptions;

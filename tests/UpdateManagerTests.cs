@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Reflection.Emit;
+using UpdateManager.Updater.Enums;
+using UpdateManager.Updater.UpdateWorkers;
+using WebProxyManager;
+using Xunit;
+
+namespace Tests
+{
+	// 016 UpdateManager against the update-service stand-in (stubs/UpdateService) on a free port.
+	public class UpdateManagerTests : IDisposable
+	{
+		readonly string _dir = Path.Combine(Path.GetTempPath(), "umtest_" + Guid.NewGuid().ToString("N"));
+		readonly HttpListener _service;
+		readonly string _url;
+
+		public UpdateManagerTests()
+		{
+			Directory.CreateDirectory(Path.Combine(_dir, "updates"));
+			int port = FreePort();
+			_service = global::UpdateService.Start(port, Path.Combine(_dir, "updates"));
+			_url = "http://127.0.0.1:" + port + "/Service.asmx";
+		}
+
+		public void Dispose()
+		{
+			_service.Close();
+			Directory.Delete(_dir, true);
+		}
+
+		static int FreePort()
+		{
+			var l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		// Writes an assembly ReportsClientHost.exe with the given AssemblyVersion into folder.
+		static void Host(string folder, string version)
+		{
+			Directory.CreateDirectory(folder);
+			var b = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ReportsClientHost") { Version = new Version(version) }, AssemblyBuilderAccess.Save, folder);
+			b.DefineDynamicModule("ReportsClientHost", "ReportsClientHost.exe");
+			b.Save("ReportsClientHost.exe");
+		}
+
+		NetworkUpdateWorker Worker(string app)
+		{
+			var w = new NetworkUpdateWorker { ApplicationName = "ReportsClientHost", ApplicationExeFile = Path.Combine(app, "ReportsClientHost.exe") };
+			w.UpdateService.Url = _url;
+			return w;
+		}
+
+		[Fact]
+		public void NewerVersionIsDownloadedAndInstalledSkippingUnchangedFiles()
+		{
+			string app = Path.Combine(_dir, "app"), upd = Path.Combine(_dir, "updates", "ReportsClientHost");
+			Host(app, "1.0.0.0");
+			Host(Path.Combine(upd, "files"), "2.0.0.0");
+			File.WriteAllText(Path.Combine(upd, "version.txt"), "2.0.0.0");
+			File.WriteAllText(Path.Combine(upd, "notes.txt"), "что нового");
+			File.WriteAllText(Path.Combine(upd, "files", "same.txt"), "same");
+			File.WriteAllText(Path.Combine(app, "same.txt"), "same");
+			var net = Worker(app);
+			Assert.True(net.IsUpdateExist());
+			Assert.Equal("что нового", net.UpdateInfo);
+
+			// As FrmUpdater does: download into a work folder, then install from it into the program folder.
+			string work = Path.Combine(app, "Updates_1.upd");
+			Directory.CreateDirectory(work);
+			var manager = new UpdateManager.Updater.UpdateManager { WorkFolder = app, CopyUpdateFolder = work, Worker = net };
+			var copied = new List<string>();
+			manager.UpdateActionChanged += (s, e) => { if (e.Type == ActionType.FileCopy) copied.Add(Path.GetFileName(e.ActionData)); };
+			manager.Prepare();
+			manager.DoUpdate();
+			Assert.Equal(new[] { "ReportsClientHost.exe" }, copied);
+
+			manager.Worker = new LocalUpdateWorker { ApplicationName = "ReportsClientHost", ApplicationExeFile = net.ApplicationExeFile, WorkFolder = work };
+			manager.CopyUpdateFolder = app;
+			manager.Prepare();
+			manager.DoUpdate();
+			manager.CommitUpdates();
+			Assert.Equal("2.0.0.0", net.CurrentVersion);
+		}
+
+		[Fact]
+		public void UnreachableServiceFailsTheConnectionTest()
+		{
+			var w = Worker(_dir);
+			w.UpdateService.Url = "http://127.0.0.1:" + FreePort() + "/Service.asmx";
+			Assert.Throws<WebException>(() => WebServiceConnectionTester.TestConnection(w.UpdateService, false, null, w));
+		}
+
+		[Fact]
+		public void WebUploadsListIsKeptInTheConfiguration()
+		{
+			string old = WebUploadsSaver.GetSerializedList();
+			try
+			{
+				WebUploadsSaver.SetSerializedList("отчет1;отчет2");
+				var section = (WebUploadsSection)global::WebProxyManager.WebProxyManager.GetConfiguration().Sections[WebUploadsSaver.WebUploadsSectionName];
+				Assert.Equal("отчет1;отчет2", section.SerializedList);
+				Assert.Equal("отчет1;отчет2", WebUploadsSaver.GetSerializedList());
+			}
+			finally { WebUploadsSaver.SetSerializedList(old); }
+		}
+	}
+}
