@@ -170,6 +170,7 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource.Tools
                 // The direct unboxing works only because the query converts length to int. Without
                 // the CONVERT the cast would fail at run time.
                 col.Length = (int)colsTable.Rows[i]["Length"];
+                if (col.Length > 0 && col.Type.StartsWith("n", StringComparison.InvariantCultureIgnoreCase)) col.Length /= 2; // nchar/nvarchar: bytes to characters
 
                 items.Add(col);
             }

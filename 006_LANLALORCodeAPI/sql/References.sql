@@ -1,0 +1,21 @@
+-- 006 DBReferenceInitializer: reference tables of its layout (flID value, flRu text; nested books bind flParentID to the parent's flID).
+CREATE TABLE tbRef_Kfs (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_Opf (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_OrderStatus (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_OrderTypes (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_Registrators (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_ObjectStatus (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_KatoCountries (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_OrderSaleTypes (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_OrderArestTypes (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_Prop_GosTakeReasons (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_Prop_RegDocTypes (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_Prop_RightCode (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_Prop_Status (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_Prop_BuildingFond (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_Prop_BuildingMaterials (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
+CREATE TABLE tbRef_ObjectBlock (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL, flParentID int NOT NULL);
+CREATE TABLE tbRef_KatoObl (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL, flParentID int NOT NULL);
+CREATE TABLE tbRef_KatoRegions (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL, flParentID int NOT NULL);
+CREATE TABLE tbRef_Prop_Block (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL, flParentID int NOT NULL);
+CREATE TABLE tbRef_Oked (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL, flParentID int NULL);
