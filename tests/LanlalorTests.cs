@@ -233,6 +233,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RequiredComboOfNewRecordHasNoSelectionUntilChosen()
+		{
+			using (Ui ui = new Ui())
+			{
+				ui.Country.IsRequired = true;
+				ui.Country.ErrorOnEmpty = "Укажите страну";
+				DBObject o = new DBObject("Clients") { DBSource = ui.Src };
+				o.Load(new KeyValue("ID", 1));
+				ui.Prov.DBObject = o;
+				o = new DBObject("Clients") { DBSource = ui.Src };
+				o.New();
+				ui.Prov.DBObject = o;
+				ui.NameBox.Text = "ИП Петров";
+				Assert.Equal(-1, ui.Country.SelectedIndex);
+				Assert.False(ui.Prov.ValidateControls(true));
+				Assert.Equal("Укажите страну", ui.Error(ui.Country));
+				ui.Country.SelectedValue = 2;
+				Assert.True(ui.Prov.ValidateControls(true));
+			}
+		}
+
+		[Fact]
 		public void LockAndUnlockSwitchEveryEditControl()
 		{
 			using (Ui ui = new Ui())

@@ -118,6 +118,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void NodeTreeViewControl_shows_node_added_to_attached_tree_under_its_item()
+		{
+			var tree = new NodeTree();
+			NodeItem a = new NodeItem("T", "Раздел 2");
+			tree.Nodes.Add(a);
+			var sub = new NodeTree();
+			sub.Nodes.Add(new NodeItem("T", "A"));
+			using (var ctl = new NodeTreeViewControl { NodeTree = tree })
+			{
+				ctl.AttachNodeTreeToItem(sub, a);
+				sub.Nodes.Add(new NodeItem("T", "Вложенный C"));
+				tree.Nodes.Add(new NodeItem("T", "Раздел 3"));
+				var tv = (TreeView)ctl.Controls[0];
+				Assert.Equal(new[] { "Раздел 2", "Раздел 3" }, tv.Nodes.Cast<TreeNode>().Select(n => n.Text));
+				Assert.Equal(new[] { "A", "Вложенный C" }, tv.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+			}
+		}
+
+		[Fact]
 		public void NodeTreeViewControl_removes_child_item_from_view()
 		{
 			var tree = new NodeTree();

@@ -285,6 +285,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void UcSections_shows_changed_description_in_item_and_tooltip()
+		{
+			var sm = new ReportSectionsManager(NewDir());
+			var s1 = sm.CreateSection("s1");
+			s1.Description = "Старое описание";
+			using (var uc = new UcSections { SectionsManager = sm })
+			{
+				s1.Description = "Новое описание";
+				var item = ((ListView)uc.Controls[0]).Items["s1"];
+				Assert.Equal("Новое описание", item.SubItems[1].Text);
+				Assert.Contains("Новое описание", item.ToolTipText);
+				Assert.DoesNotContain("Старое", item.ToolTipText);
+			}
+		}
+
+		[Fact]
 		public void UcWorkControlsModules_follows_installs_and_uninstalls()
 		{
 			var wm = new StorageManager(NewDir()).WorkControlsManager;

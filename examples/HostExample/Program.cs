@@ -58,6 +58,11 @@ namespace HostExample
 		static void Main(string[] args)
 		{
 			string dir = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "HostExample-" + Guid.NewGuid().ToString("N")), id = "Пример.Отчет";
+			if (Directory.Exists(dir) && Directory.GetFileSystemEntries(dir).Length > 0)
+			{
+				Console.Error.WriteLine("Рабочая папка не пуста, укажите новую или пустую: " + dir);
+				Environment.Exit(1);
+			}
 			Directory.CreateDirectory(dir);
 
 			// Designer side: storage, the work control, a report project with an attached-report item, its build and a publication.

@@ -367,7 +367,15 @@ namespace LANLALOR.CodeAPI.DBControls
                     }
                     else if (enm.Key is ComboBox)
                     {
-                        ((ComboBox) enm.Key).SelectedValue = DBObject[enm.Value.ToString()];
+                        if (Convert.IsDBNull(DBObject[enm.Value.ToString()]))
+                        {
+                            // Under Mono the first -1 moves the bound list's position, which
+                            // selects the first item again; the second one clears the selection.
+                            ((ComboBox) enm.Key).SelectedIndex = -1;
+                            ((ComboBox) enm.Key).SelectedIndex = -1;
+                        }
+                        else
+                            ((ComboBox) enm.Key).SelectedValue = DBObject[enm.Value.ToString()];
                     }
                     else if (enm.Key is NumericUpDown)
                     {

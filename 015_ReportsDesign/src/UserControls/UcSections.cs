@@ -235,6 +235,7 @@ namespace ReportsDesign.UserControls
 
 		void SectionDescriptionChanged( IReportSectionInfo sender, EventArgs e )
 		{
+			lvSections.Items[ sender.Id ].SubItems[ 1 ].Text = sender.Description;
 			UiTools.SetToolTipFromSubItems( lvSections.Items[ sender.Id ] );
 		}
 

@@ -635,8 +635,6 @@ namespace ReportContentManaging.Report.ItemsTree
 			// tree must not be null; callers check this before binding.
 			Debug.Assert(tree != null);
 
-			// Top-level additions to the tree reach NodeAdded, which registers them with a null
-			// root, that is at the view's top level, even for a tree attached under an item.
 			tree.Nodes.NodeAdded += NodeAdded;
 			tree.Nodes.NodeRemoving += NodeRemoving;
 			foreach (NodeItem node in tree.Nodes)
@@ -909,8 +907,13 @@ namespace ReportContentManaging.Report.ItemsTree
 		/// <param name="e">Сопутствующие событию аргументы.</param>
 		private void NodeAdded(NodeItemCollection sender, NodeItemCollectionChangedEventArgs e)
 		{
-			// Registers under the item's parent, or at the top level when it has none.
-			RegisterNode(e.Node);
+			// Registers under the item's parent; a top-level item of an attached tree goes under
+			// the item that tree is attached to, any other at the top level.
+			NodeItem rootItem = null;
+			foreach (KeyValuePair<NodeItem, NodeTree> pair in _attachedTrees)
+				if (pair.Value.Nodes == sender)
+					rootItem = pair.Key;
+			RegisterNode(e.Node, rootItem);
 		}
 
 		/// <summary>
