@@ -489,17 +489,6 @@ namespace ReportContentManaging.Report.ItemsTree
 		}
 
 		/// <summary>
-		/// Регистрация узла с корневым элементом.
-		/// </summary>
-		/// <param name="node">Регистрируемый в дереве элемент.</param>
-		private void RegisterNode(NodeItem node)
-		{
-			// Этот метод вызывается только из определенных контекстов - он существует лишь чтоб не дублировать код
-
-			RegisterNode(node, null);
-		}
-
-		/// <summary>
 		/// Регистрация узла в связном списке.
 		/// </summary>
 		/// <param name="node">Регистрируемый в дереве элемент.</param>
