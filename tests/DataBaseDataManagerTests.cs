@@ -91,6 +91,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Child_manager_uses_parent_field_names()
+		{
+			int r = ++_report;
+			Sql("create table tbOtherStreams (flReportId int NOT NULL, flMgr int NOT NULL, flKey nvarchar(255) NOT NULL, flData varbinary(max) NOT NULL)", r);
+			var m = new DataBaseDataManager(_db.ConnectionString, "tbOtherStreams", r) { StreamIdFieldName = "flKey", StreamDataFieldName = "flData", DataManagerIdFieldName = "flMgr" };
+			var c = m.AddChildDataManager("c");
+			c.AllocateStreamData("x");
+			c.SetStreamData("x", Str("child"));
+			Assert.Equal("child", Read(c, "x"));
+		}
+
+		[Fact]
 		public void RecompressAllStreams_compresses_root_and_child_streams()
 		{
 			int r = ++_report;

@@ -85,6 +85,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void NodeItemCollection_refuses_item_of_another_tree_and_keeps_both_id_tables()
+		{
+			NodeTree a = new NodeTree(), b = new NodeTree();
+			var item = new NodeItem("T", "A");
+			a.Nodes.Add(item);
+			item.ChildNodes.Add(new NodeItem("T", "A1"));
+			Assert.Throws<Exception>(() => b.Nodes.Add(item));
+			Assert.Same(item, a.GetNodeById(item.Id));
+			Assert.NotNull(a.GetNodeById(item.ChildNodes[0].Id));
+			Assert.Null(b.GetNodeById(item.Id));
+		}
+
+		[Fact]
 		public void NodeTreeViewControl_follows_tree_and_raises_events()
 		{
 			var tree = new NodeTree();
@@ -158,6 +171,9 @@ namespace Tests
 			{
 				ion.AllocateStreamData("img", "png");
 				ion.SetStreamData("img", Str("png!"));
+				ion.AllocateStreamData("my img", "png");
+				ion.SetStreamData("my img", Str("space"));
+				Assert.Equal("space", Read(r => ion.GetStreamData("my img", r)));
 				var child = ion.AddChildDataManager("ch");
 				child.AllocateStreamData("x", "xml");
 				child.SetStreamData("x", Str("<a/>"));
@@ -266,6 +282,25 @@ namespace Tests
 			}
 			var ex = Assert.Throws<CannotOpenCompiledReportException>(() => new CompiledReportManager(byFile));
 			Assert.IsType<CompiledReportContentCorruptedException>(ex.InnerException);
+			using (var z = Ionic.Zip.ZipFile.Read(byBytes))
+			{
+				var info = new MemoryStream();
+				var signed = new MemoryStream();
+				z["ReportInfo.xml"].Extract(info);
+				z["SignedReport.rpt"].Extract(signed);
+				var forged = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(info.ToArray()).Replace("CN=Test Org", "CN=Other Org"));
+				var hash = new DataIntegrity();
+				hash.HashData(new MemoryStream(forged));
+				signed.Position = 0;
+				hash.HashData(signed);
+				var hashXml = new MemoryStream();
+				hash.SaveTo(hashXml);
+				z.UpdateEntry("ReportInfo.xml", forged);
+				z.UpdateEntry("ReportHash.xml", hashXml.ToArray());
+				z.Save();
+			}
+			using (var crm = new CompiledReportManager(byBytes))
+				Assert.Throws<CompiledReportContentCorruptedException>(() => crm.UnsignedReportFile);
 		}
 	}
 }

@@ -10,8 +10,9 @@ namespace InstallActions
 	public static class DirectoryAccessGranter
 	{
 		/// <summary>
-		/// Меняет права к каталогу и всем его подкаталогам так, чтобы папка была доступна
-		/// всем пользователям на полный доступ. 
+		/// Меняет права к каталогу и всем его подкаталогам так, чтобы все пользователи могли
+		/// изменять его содержимое (его обновляет программа обновления, запущенная пользователем),
+		/// но не права доступа и владельца.
 		/// </summary>
 		/// <param name="dirPath">Путь к папке</param>
 		public static void GrandDirectoryAllUsersAccess(string dirPath)
@@ -23,10 +24,10 @@ namespace InstallActions
 			SecurityIdentifier usersSid = new SecurityIdentifier(
 				WellKnownSidType.BuiltinUsersSid, null);
 
-			// добавляем правило полного доступа для всей директории
+			// добавляем правило доступа на изменение для всей директории
 			dirSecurity.AddAccessRule(new FileSystemAccessRule(
 				usersSid,
-				FileSystemRights.FullControl,
+				FileSystemRights.Modify,
 				InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
 				PropagationFlags.None,
 				AccessControlType.Allow));

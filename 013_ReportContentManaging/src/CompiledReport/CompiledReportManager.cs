@@ -218,8 +218,12 @@ namespace ReportContentManaging.CompiledReport
 				if (_fsUnsignedReport == null)
 				{
 					// Unsigns only once; later calls reuse the open unsigned file and the
-					// certificate taken from it.
-					_signerCertificate = CryptoLib.UnsignFile(SignedReportFile, GetFullFilePath(UnpackedReportFileName));
+					// certificate taken from it. The signer named in the info file is covered only
+					// by the unkeyed hash, so it must be the one that signed the content.
+					X509Certificate signer = CryptoLib.UnsignFile(SignedReportFile, GetFullFilePath(UnpackedReportFileName));
+					if (signer.SubjectDN.ToString() != _reportInfo.ReportSigner.SingerInfoString)
+						throw new CompiledReportContentCorruptedException();
+					_signerCertificate = signer;
 					_fsUnsignedReport = new FileStream(GetFullFilePath(UnpackedReportFileName), FileMode.Open, FileAccess.Read, FileShare.Read);
 				}
 				return _fsUnsignedReport.Name;
@@ -241,8 +245,8 @@ namespace ReportContentManaging.CompiledReport
 
 		private static void CheckDataIntegrity(DataIntegrity actual, DataIntegrity etalon)
 		{
-			// Compares hash values only; the signature itself is checked solely when the content
-			// is unsigned.
+			// Compares hash values only; the signature and the signer named in the info file are
+			// checked solely when the content is unsigned.
 			if (actual.DataHash != etalon.DataHash)
 			{
 				throw new CompiledReportContentCorruptedException();

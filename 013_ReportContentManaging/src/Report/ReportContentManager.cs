@@ -115,12 +115,17 @@ namespace ReportContentManaging.Report
         public void Dispose()
         {
             // Closing always saves first when the report is writable. If Save throws, the data
-            // manager is not disposed.
-            SaveAll();
-
-            // The data manager is disposed only when it implements IDisposable.
-            if (DataManager is IDisposable)
-                ((IDisposable)DataManager).Dispose();
+            // manager is still disposed and the exception goes on.
+            try
+            {
+                SaveAll();
+            }
+            finally
+            {
+                // The data manager is disposed only when it implements IDisposable.
+                if (DataManager is IDisposable)
+                    ((IDisposable)DataManager).Dispose();
+            }
         }
 
         #endregion

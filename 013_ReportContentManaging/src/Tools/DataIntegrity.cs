@@ -40,8 +40,9 @@ namespace ReportContentManaging.Tools
 
         public void HashData(Stream stream)
         {
-            var sha = SHA256.Create();
-            var hash = sha.ComputeHash(stream);
+            byte[] hash;
+            using (var sha = SHA256.Create())
+                hash = sha.ComputeHash(stream);
 
             if (_dataHash == null)
                 _dataHash = hash;

@@ -17,9 +17,8 @@ namespace ReportContentManaging.Report.DataManager
 	public class DataBaseDataManager : DataManagerBase
 	{
 		/// <summary>
-		/// Child managers copy the parent's table, report, connection, read-only flag and
-		/// compression setting, but not the field-name overrides or the command timeout, which fall
-		/// back to their defaults.
+		/// Child managers copy the parent's table, report, connection, read-only flag, compression
+		/// setting, field names and command timeout.
 		/// </summary>
 		private DataBaseDataManager(DataBaseDataManager parent, int dataManagerId)
 		{
@@ -30,6 +29,11 @@ namespace ReportContentManaging.Report.DataManager
 			_connectionString = parent._connectionString;
 			_asReadOnly = parent._asReadOnly;
 			_enableCompression = parent._enableCompression;
+			_reportIdFieldName = parent._reportIdFieldName;
+			_streamIdFieldName = parent._streamIdFieldName;
+			_streamDataFieldName = parent._streamDataFieldName;
+			_dataManagerIdFieldName = parent._dataManagerIdFieldName;
+			_commandTimeout = parent._commandTimeout;
 
 			_dataManagerId = dataManagerId;
 		}

@@ -116,6 +116,8 @@ namespace ReportContentManaging.Report.DataManager
 			_parent = parent;
 			_isChildManager = true;
 			_readonly = parent._readonly;
+			// Children share the root's archive, so they share its lock too.
+			_syncRoot = parent._syncRoot;
 			// Paths nest by concatenation. A child "A" under a child "B" gets the prefix "B/A/",
 			// and the root has an empty prefix.
 			_subfolderFullPath = parent._subfolderFullPath + subfolderName + '/';
@@ -564,6 +566,9 @@ namespace ReportContentManaging.Report.DataManager
 
 		public override void RemoveStreamData(string streamId)
 		{
+			if (IsReadonly)
+				throw new Exception("Файл доступен только для чтения");
+
 			string fileName;
 			if (!_fileNameByItemId.TryGetValue(streamId, out fileName))
 				throw new Exception("Элемент с данным Id (" + streamId + ") не размещен. Предварительно необходимо выполнить AllocateItemData()");

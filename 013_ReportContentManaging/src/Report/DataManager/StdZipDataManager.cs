@@ -408,6 +408,9 @@ namespace ReportContentManaging.Report.DataManager
         /// <param name="ext">Расширение для размещаемых данных</param>
         public override void AllocateStreamData(string streamId, string ext)
         {
+            if (IsReadonly)
+                throw new Exception("Файл доступен только для чтения");
+
             string fileName;
             if (_fileNameByItemId.TryGetValue(streamId, out fileName))
                 throw new Exception("Элемент с данным Id уже размещен.");
@@ -435,6 +438,9 @@ namespace ReportContentManaging.Report.DataManager
         /// <param name="streamId">Уникальный идентификатор данных</param>
         public override void RemoveStreamData(string streamId)
         {
+            if (IsReadonly)
+                throw new Exception("Файл доступен только для чтения");
+
             string fileName;
             if (!_fileNameByItemId.TryGetValue(streamId, out fileName))
                 throw new Exception("Элемент с данным Id (" + streamId + ") не размещен. Предварительно необходимо выполнить AllocateItemData()");
@@ -474,10 +480,11 @@ namespace ReportContentManaging.Report.DataManager
                 if (onlyWithIds != null && !onlyWithIds.Contains(streamId))
                     continue;
 
-                // The item is allocated in the target and then filled through its SetStreamData.
-                // That call disposes the source part stream while the reader callback is still
-                // running.
-                dataManager.AllocateStreamData(streamId);
+                // The item is allocated in the target unless it is there already, and then filled
+                // through its SetStreamData. That call disposes the source part stream while the
+                // reader callback is still running.
+                if (!dataManager.StreamDataAllocated(streamId))
+                    dataManager.AllocateStreamData(streamId);
                 GetStreamData(streamId, delegate(Stream stream)
                                             {
                                                 dataManager.SetStreamData(streamId, stream);
@@ -486,9 +493,9 @@ namespace ReportContentManaging.Report.DataManager
 
             foreach (string childDataManagerId in _dataManagersWithFolder.Keys)
             {
-                // Each child is copied into a newly added child of the target. If the target
-                // already has a child with that id, AddChildDataManager throws.
-                GetChildDataManager(childDataManagerId).ExportTo(dataManager.AddChildDataManager(childDataManagerId));
+                // Each child is copied into the target's child with that id, added when missing.
+                GetChildDataManager(childDataManagerId).ExportTo(dataManager.ChildDataManagerPresent(childDataManagerId)
+                    ? dataManager.GetChildDataManager(childDataManagerId) : dataManager.AddChildDataManager(childDataManagerId));
             }
         }
 

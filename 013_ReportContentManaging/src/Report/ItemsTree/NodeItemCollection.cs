@@ -223,8 +223,9 @@ namespace ReportContentManaging.Report.ItemsTree
         void FireNodeAdded(NodeItem item)
         {
             // Raised after the item is in _items, so handlers already see it in the collection.
-            if (_NodeAdded != null)
-                _NodeAdded(this, 
+            NodeItemCollectionChangedDelegate handler = _NodeAdded;
+            if (handler != null)
+                handler(this, 
                     new NodeItemCollectionChangedEventArgs(item));
         }
 
@@ -232,8 +233,9 @@ namespace ReportContentManaging.Report.ItemsTree
         {
             // Raised while the item is still in _items and _itemByIds, so handlers can still look
             // it up here.
-            if (_NodeRemoving != null)
-                _NodeRemoving(this, 
+            NodeItemCollectionChangedDelegate handler = _NodeRemoving;
+            if (handler != null)
+                handler(this, 
                     new NodeItemCollectionChangedEventArgs(item));
         }
 
@@ -290,7 +292,14 @@ namespace ReportContentManaging.Report.ItemsTree
         // Добавление элемента в коллекцию
         private void ProcessAddingItem(NodeItem item)
         {
-            // Registration comes first. When the item has no Id, the global table assigns it, so
+            // This check runs before global registration, so an item of another collection is
+            // refused with both id tables left as they were.
+            if (item.Owner != null)
+            {
+                throw new Exception("Элемент уже входит в коллекцию");
+            }
+
+            // Registration comes next. When the item has no Id, the global table assigns it, so
             // the per-collection generator below runs only when no global table is set.
             if (_globalNodes != null)
             {
@@ -306,13 +315,6 @@ namespace ReportContentManaging.Report.ItemsTree
                 System.Diagnostics.Debug.Assert(item.Owner == null);
 
                 item.Id = isTemplatedNode(item) ? getFreeTemplatedId() : getFreeId();
-            }
-
-            // This check runs after global registration. If it throws, the item remains in the
-            // global table and attached to it.
-            if (item.Owner != null)
-            {
-                throw new Exception("Элемент уже входит в коллекцию");
             }
 
             // Duplicate ids within one collection are rejected even when the global table has

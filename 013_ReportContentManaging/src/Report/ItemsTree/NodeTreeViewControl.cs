@@ -269,8 +269,10 @@ namespace ReportContentManaging.Report.ItemsTree
 		/// <param name="e">Сопутствующие событию аргументы.</param>
 		private void Cleanup(object sender, EventArgs e)
 		{
-			// Goes through the property setter so the old tree is unbound and its events
-			// unsubscribed.
+			// Attached trees are detached first, then the property setter unbinds the old tree;
+			// so no tree keeps this control's handlers.
+			foreach (NodeItem item in new List<NodeItem>(_attachedTrees.Keys))
+				DetachNodeTreeFromItem(item);
 			NodeTree = null;
 		}
 
@@ -700,10 +702,11 @@ namespace ReportContentManaging.Report.ItemsTree
 		/// <param name="node">Вершина экранного представления, которая должна быть раскрыта.</param>
 		private void ExpandNode(TreeNode node)
 		{
-			// Sets the flag so the BeforeExpand handler lets this expansion through; the flag is
-			// not reset here and stays set until a click handles it.
+			// Sets the flag so the BeforeExpand handler lets this expansion through, and resets
+			// it right after, so later expansions again go only through a click.
 			_manual = true;
 			node.Expand();
+			_manual = false;
 		}
 
 		/// <summary>
@@ -819,10 +822,11 @@ namespace ReportContentManaging.Report.ItemsTree
 		{
 			// tn must already be in a TreeView; a detached node has a null TreeView.
 			TreeView tv = tn.TreeView;
-			// An item with no icon keeps any key it had; a changed icon adds a new image each
-			// time.
+			// An item with no icon keeps any key it had; a changed icon replaces the node's
+			// previous image with a new one.
 			if (node.Icon != null)
 			{
+				tv.ImageList.Images.RemoveByKey(tn.SelectedImageKey);
 				// unique id required for proper image list updating - GUID's simplest for this aim
 				string newImage = Guid.NewGuid().ToString();
 				tv.ImageList.Images.Add(newImage, node.Icon);
