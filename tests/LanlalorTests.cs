@@ -96,6 +96,17 @@ namespace Tests
 		}
 
 		[Fact]
+		public void BookFileHeldOpenByAnotherReaderLoads()
+		{
+			string f = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+			File.WriteAllText(f, "<ReferenceItem xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"><Value xsi:type=\"xsd:string\">Kinds</Value><Text>Виды</Text></ReferenceItem>");
+			References refs = new References();
+			using (File.Open(f, FileMode.Open, FileAccess.Read, FileShare.Read))
+				XmlReferenceInitializer.Initialize(new[] { f }, refs);
+			Assert.Equal("Виды", refs.GetReference("Kinds").Text);
+		}
+
+		[Fact]
 		public void CopyIsDeepWithItsOwnLevelsAndParents()
 		{
 			ReferenceItem kz = Lanlalor.Books().GetReference("Countries").Items[(object)1];
@@ -291,6 +302,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void UnknownReferenceValueKeepsItsTextAndUnloadedSourceEmptiesTheCombo()
+		{
+			using (Ui ui = new Ui())
+			{
+				ui.Status.Value = 9;
+				Assert.Equal("9", ui.Status.Text);
+				ui.Refs.ReferencesSource = new References();
+				Assert.Null(ui.Country.DataSource);
+			}
+		}
+
+		[Fact]
 		public void UIAdapterAppliesColumnRulesToControls()
 		{
 			DataSet ds = new DataSet();
@@ -356,6 +379,18 @@ namespace Tests
 			t.Rows[1].ItemArray = new object[] { "B", "", null };
 			Assert.False(v.ValidateDataSet().HasError);
 			Assert.True(v.IsValueEmpty(0) && !v.IsValueEmpty("0x"));
+		}
+
+		[Fact]
+		public void ValidatorTakesDatesAndSkipsDeletedRows()
+		{
+			DataTable t;
+			DBDataSetSource src = Lanlalor.Source(out t);
+			t.AcceptChanges();
+			t.Rows.Add(2, null, 1, 1, DateTime.Today, 1m, false);
+			t.Rows[0].Delete();
+			DataSetValidationError err = new DataSetSourceValidator(src).ValidateDataSet();
+			Assert.Single(err.TableErrors[0].RowErrors[0].CellErrors);
 		}
 	}
 

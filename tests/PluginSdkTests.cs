@@ -342,6 +342,27 @@ namespace PluginSdkTests
 			Assert.Throws<ArgumentException>(() => new ControlsGroupError(p));
 			Assert.Throws<ArgumentException>(() => new ControlsGroupError(new ControlsGroupErrorParams("x", ErrorLevel.Unknow)));
 		}
+
+		class Manager : IErrorListManager
+		{
+			public int Unregistered, Changed;
+			public bool RegisterMember(IErrorListMember m) { return true; }
+			public bool UnregisterMember(IErrorListMember m) { Unregistered++; return true; }
+			public void MemberStatusChanged(IErrorListMember m) { Changed++; }
+			public void ActivateControl(Control c) { }
+		}
+
+		[Fact]
+		public void DetachedMember_NoLongerReachesItsManager()
+		{
+			var tb = new TextBox(); var err = new ControlTextEmptyError(tb); var m = new Manager();
+			err.AttachToManager(m);
+			err.DetachFromManager();
+			tb.Text = "a";
+			err.DetachFromManager();
+			Assert.Equal(new[] { 1, 0 }, new[] { m.Unregistered, m.Changed });
+			Assert.False(err.ManagerAttached);
+		}
 	}
 
 	public class ChildsVariablesTests

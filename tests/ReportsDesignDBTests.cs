@@ -90,6 +90,10 @@ namespace Tests
 			DBLargeDataStoreHelper.UploadFile("tbLargeData", "flData", "flFileId", 5, src, con);
 			DBLargeDataStoreHelper.LoadFile("tbLargeData", "flData", "flFileId", 5, dst, con);
 			Assert.Equal(data, File.ReadAllBytes(dst));
+			File.WriteAllBytes(src, new byte[] { 1, 2, 3 });
+			DBLargeDataStoreHelper.UploadFile("tbLargeData", "flData", "flFileId", 5, src, con);
+			DBLargeDataStoreHelper.LoadFile("tbLargeData", "flData", "flFileId", 5, dst, con);
+			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(dst));
 			Assert.Equal("Запись не найдена!", Assert.Throws<Exception>(() => DBLargeDataStoreHelper.LoadFile("tbLargeData", "flData", "flFileId", 6, dst, con)).Message);
 		}
 	}

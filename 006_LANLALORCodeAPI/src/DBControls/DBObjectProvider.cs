@@ -71,6 +71,7 @@ namespace LANLALOR.CodeAPI.DBControls
             {
                 components.Dispose();
             }
+            if (disposing) _errorProvider.Dispose();
             base.Dispose(disposing);
         }
 

@@ -90,6 +90,7 @@ namespace LANLALOR.CodeAPI.DBControls
                     }
                     else if (control is DBTextBoxReference)
                     {
+                        ((DBTextBoxReference)control).ValueChanged -= DBTextBoxReference_ValueChanged;
                         ((DBTextBoxReference)control).ValueChanged += new EventHandler(DBTextBoxReference_ValueChanged);
                         // Called once by hand so the text shows the current value at once, without
                         // waiting for the next value change.
@@ -117,16 +118,16 @@ namespace LANLALOR.CodeAPI.DBControls
             DBTextBoxReference s = (DBTextBoxReference)sender;
             if (s.Value != null && !Convert.IsDBNull(s.Value))
             {
-                // Until the source is loaded the text is left alone; an unknown value makes the
-                // indexer throw or return null.
-                if (ReferencesSource.IsLoaded)
+                // Until the source is loaded, or while the value is not in the catalogue, the text
+                // is left alone.
+                if (ReferencesSource.IsLoaded && ReferencesSource.GetReference(GetReference(s)).Items[s.Value] != null)
                     s.Text = ReferencesSource.GetReference(GetReference(s)).Items[s.Value].Text;
             }
         }
 
         /// <summary>
-        /// Rebinds every registered control from the current source. Each call adds the text-box
-        /// handler again, so after repeated refreshes it runs once per subscription.
+        /// Rebinds every registered control from the current source. The text-box handler is
+        /// removed before it is added, so it stays subscribed once however often this runs.
         /// </summary>
         public void Refresh()
         {
@@ -137,10 +138,13 @@ namespace LANLALOR.CodeAPI.DBControls
                 if (control is DBComboBox)
                 {
                     ((DBComboBox)control).BindingContext = new BindingContext();
-                    ((DBComboBox)control).DataSource = ReferencesSource.GetReference(de.Value.ToString()).Items;
+                    // An unloaded source has no catalogue yet, so the combo is left empty.
+                    ReferenceItem reference = ReferencesSource.GetReference(de.Value.ToString());
+                    ((DBComboBox)control).DataSource = reference != null ? reference.Items : null;
                 }
                 else if (control is DBTextBoxReference)
                 {
+                    ((DBTextBoxReference)control).ValueChanged -= DBTextBoxReference_ValueChanged;
                     ((DBTextBoxReference)control).ValueChanged += DBTextBoxReference_ValueChanged;
                     DBTextBoxReference_ValueChanged(control, new EventArgs());
                 }

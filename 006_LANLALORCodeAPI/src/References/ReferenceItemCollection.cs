@@ -53,11 +53,12 @@ namespace LANLALOR.CodeAPI.References
             set
             {
                 // For an out-of-range index the dictionary is left alone and the base setter
-                // throws.
+                // throws. A refused new item puts the old one's entry back.
                 if (index >= 0 && index < Count)
                 {
                     ProcessRemovingItem(this[index]);
-                    ProcessAddingItem(value);
+                    try { ProcessAddingItem(value); }
+                    catch { ProcessAddingItem(this[index]); throw; }
                 }
 
                 base[index] = value;
@@ -93,7 +94,8 @@ namespace LANLALOR.CodeAPI.References
         }
         public new void Remove(ReferenceItem item)
         {
-            ProcessRemovingItem(item);
+            // Only a stored item drops the dictionary entry of its Value.
+            if (base.Contains(item)) ProcessRemovingItem(item);
             base.Remove(item);
         }
 

@@ -77,8 +77,8 @@ namespace PluginSdk.ErrorList
 
         public virtual void  DetachFromManager()
         {
-            // Unregisters but leaves _manager set, so ManagerAttached stays true afterwards.
-            if (ManagerAttached) _manager.UnregisterMember(this); 
+            // Unregisters and clears _manager, so ManagerAttached is false afterwards.
+            if (ManagerAttached) { _manager.UnregisterMember(this); _manager = null; }
         }
     }
 }

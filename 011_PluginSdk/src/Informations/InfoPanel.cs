@@ -112,19 +112,20 @@ namespace PluginSdk.Informations
 
         /// <summary>
         /// Reuses an undisposed InfoPanel already in the control, the last one found, or creates
-        /// one; the new panel is then unused.
+        /// one when there is none.
         /// </summary>
         public static void ShowInfo(Control control, string message, string caption, InfoLevel infoLevel)
         {
             if (control == null) throw new ArgumentNullException("control", "InfoPanel: ShowInfo method. allocated control can't be null");
 
-            InfoPanel infoPanel = new InfoPanel();
+            InfoPanel infoPanel = null;
             
             for (int i = 0; i < control.Controls.Count; i++)
             {
                 if (control.Controls[i] is InfoPanel && !control.Controls[i].IsDisposed)
                     infoPanel = (InfoPanel) control.Controls[i];
             }
+            if (infoPanel == null) infoPanel = new InfoPanel();
 
             infoPanel.Visible = true;
             infoPanel.InfoLevel = infoLevel;

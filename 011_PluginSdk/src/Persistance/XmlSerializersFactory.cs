@@ -27,10 +27,9 @@ namespace PluginSdk.Persistance
                 List<System.Type> typesToInitialize = new List<System.Type>(types.Length);
                 foreach (var type in types)
                 {
-                    // Types that are already cached are skipped, so registering them again is
-                    // harmless. A type repeated within one array is not filtered, though, and
-                    // would make Add throw.
-                    if (_serializers.ContainsKey(type))
+                    // Types that are already cached, or already taken from this array, are
+                    // skipped, so registering them again is harmless.
+                    if (_serializers.ContainsKey(type) || typesToInitialize.Contains(type))
                         continue;
                     typesToInitialize.Add(type);
                 }

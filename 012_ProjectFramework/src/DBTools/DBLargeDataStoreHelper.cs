@@ -22,7 +22,7 @@ namespace ProjectFramework.DBTools
         public static void UploadFile(string table, string dataColumn, string keyField, object rowId,
             string pathToFile, SqlConnection connection)
         {
-            using (var sqlStream = new FileStream(pathToFile, FileMode.Open))
+            using (var sqlStream = new FileStream(pathToFile, FileMode.Open, FileAccess.Read))
             {
                 var i = 0;
                 while (true)
@@ -36,8 +36,8 @@ namespace ProjectFramework.DBTools
                         var numArray = new byte[i2];
                         for (var index = 0; index < numArray.Length; index++)
                             numArray[index] = (byte)sqlStream.ReadByte();
-                        // The first chunk inserts the row when none exists for rowId; later chunks
-                        // find the row and append to its end.
+                        // The first chunk inserts the row when none exists for rowId, or replaces
+                        // the old content of the row; later chunks append to its end.
                         UpdateData(table, dataColumn, keyField, rowId,
                             numArray, i, BufferSize, connection);
                     }
@@ -73,11 +73,13 @@ namespace ProjectFramework.DBTools
         }
         private static string GetSqlScriptForWrite(string table, string dataColumn, string keyField)
         {
-            // Table and column names are formatted straight into the script; only the key and data
-            // travel as parameters. UPDATETEXT with null offset and null delete length appends
-            // @Data at the end of the column.
+            // Table and column names are formatted straight into the script; only the key, part
+            // number and data travel as parameters. Part 0 overwrites an existing row's column;
+            // UPDATETEXT with null offset and null delete length appends @Data at its end.
             return string.Format(@"
-                IF(EXISTS(SELECT * FROM {0} WHERE {1} = @flFileId))
+                IF(@PartNo = 0 AND EXISTS(SELECT * FROM {0} WHERE {1} = @flFileId))
+	                UPDATE {0} SET {2} = @Data WHERE {1} = @flFileId
+                ELSE IF(EXISTS(SELECT * FROM {0} WHERE {1} = @flFileId))
 	            BEGIN
 		            DECLARE @ptrval binary(16);
 		            SELECT @ptrval = TEXTPTR({2}) 

@@ -64,10 +64,15 @@ namespace ProjectFramework.LinkedFiles
             {
                 try
                 {
-                    // Image.FromStream normally needs its stream to stay open for the image's
-                    // life; here the stream is closed on return.
+                    // Image.FromStream needs its stream to stay open for the image's life, so the
+                    // image reads a memory copy; the file itself is closed on return.
                     using (FileStream iconFileReader = new FileStream(iconFile, FileMode.Open, FileAccess.Read, FileShare.Read))
-                        return Image.FromStream(iconFileReader);
+                    {
+                        MemoryStream iconData = new MemoryStream();
+                        iconFileReader.CopyTo(iconData);
+                        iconData.Position = 0;
+                        return Image.FromStream(iconData);
+                    }
                 }
                 catch (Exception exc)
                 {

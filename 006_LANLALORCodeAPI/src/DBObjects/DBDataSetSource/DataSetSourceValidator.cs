@@ -63,6 +63,8 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource
         public RowValidationError ValidateRow(DataRow row)
         {
             DataTable table = row.Table;
+            // A deleted row is not saved and its values cannot be read, so it has no errors.
+            if (row.RowState == DataRowState.Deleted) return new RowValidationError();
             List<CellValidationError> cellErrors = new List<CellValidationError>();
             for (int c = 0; c < table.Columns.Count; c++)
             {
@@ -123,10 +125,12 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource
             if (value is string)
             {
                 if (string.IsNullOrEmpty((string)value) || value.ToString().Trim() == "") return true;
-                convertable = true;
+                // Text is not judged by its number, so an all-zero code is not empty.
+                return false;
             }
-            // Non-numeric strings and dates make the conversion throw, which is swallowed here.
-            // Strings were already marked convertable, so a non-empty string is not empty.
+            // Dates and Guids do not convert to decimal; a set one is not empty.
+            if (value is DateTime || value is Guid) return false;
+            // Other values that do not convert make the conversion throw, which is swallowed here.
             try
             {
                 if (Convert.ToDecimal(value, CultureInfo.InvariantCulture) == 0)
@@ -134,8 +138,8 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource
                 convertable = true;
             }
             catch { }
-            // Only null, DBNull, strings and values convertible to decimal are supported; booleans
-            // convert, so false counts as empty.
+            // Only null, DBNull, strings, dates, Guids and values convertible to decimal are
+            // supported; booleans convert, so false counts as empty.
             if (!convertable)
                 throw new ArgumentException(string.Format("DataSetSourceValidator: Функция не поддерживает тип \"{0}\"", value.GetType().ToString()), "value");
             return false;

@@ -329,8 +329,9 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource.Tools
                 #region OKPO
                 case ColumnRegexPatterns.OKPO:
                     {
-                        // Only the regex changes here; MaxLength and ValidCharacters keep their
-                        // previous values. Example: both 12345678 and 123456789012 pass.
+                        // MaxLength fits the longer form; ValidCharacters keeps its previous value.
+                        // Example: both 12345678 and 123456789012 pass.
+                        _parentColumn.MaxLength = 12;
                         RegexPattern = @"^([0-9]{8}|[0-9]{12})$";
                     }
                     break;
@@ -339,9 +340,11 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource.Tools
                 #region Integer
                 case ColumnRegexPatterns.Integer:
                     {
-                        // Only the allowed characters change; there is no regex or length rule for
-                        // this pattern.
+                        // Only digits are allowed; there is no regex or length rule for this
+                        // pattern, so those of an earlier pattern are cleared.
+                        _parentColumn.MaxLength = -1;
                         ValidCharacters = "0123456789";
+                        RegexPattern = "";
                     }
                     break;
                 #endregion

@@ -400,6 +400,7 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource.Tools
                             lbxColumns.SelectedIndex = 0;
                         }
                     }
+                    _prevSelectedTable = lbxDSTables.SelectedItem.ToString();
                 }
                 else
                 {

@@ -16,7 +16,7 @@ namespace LANLALOR.CodeAPI.DBReferences.Initializers.Xml
             {
                 // Each file is opened for reading in turn; a missing or malformed file throws and
                 // stops the loop, leaving earlier files already registered.
-                using (Stream readStream = new FileStream(files[i], FileMode.Open))
+                using (Stream readStream = new FileStream(files[i], FileMode.Open, FileAccess.Read))
                 {
                     ReferenceItem item = (ReferenceItem)referenceDeserializer.Deserialize(readStream);
                     // Registration order follows the order of the files array.
