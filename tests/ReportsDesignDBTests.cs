@@ -1,7 +1,9 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using DBStoreInterfaces;
 using ProjectFramework.DBTools;
 using ProjectFramework.References;
 using ProjectFramework.Sections;
@@ -18,7 +20,11 @@ namespace Tests
 	public class ReportsDesignDBTests
 	{
 		readonly SqlServerFixture _db;
-		public ReportsDesignDBTests(SqlServerFixture db) { _db = db; db.RunSql("015_ReportsDesign/sql/Publications.sql"); }
+		public ReportsDesignDBTests(SqlServerFixture db)
+		{
+			_db = db; db.RunSql("015_ReportsDesign/sql/Publications.sql");
+			Sql("delete from tbPluginsPublications; delete from tbPluginsInstallPackets; delete from tbReferencesPublications; update tbCurrentPublicationIds set flPluginsPublicationId = NULL, flReferencesPublicationId = NULL");
+		}
 
 		static string Dir() { var d = Path.Combine(Path.GetTempPath(), "rdb-" + Guid.NewGuid().ToString("N")); Directory.CreateDirectory(d); return d; }
 		static byte[] Bytes(Action<Stream> write) { var m = new MemoryStream(); write(m); return m.ToArray(); }
@@ -77,6 +83,36 @@ namespace Tests
 			PacketManager.ExtractPacketToFolder(Path.Combine(x, "p.zip"), Path.Combine(x, "p"));
 			Assert.Equal(new byte[] { 2 }, Bytes(o => new CompiledReference(Path.Combine(x, "p")).ReadData(st => st.CopyTo(o))));
 			Assert.Equal(1, Sql("select count(*) from tbReferencesPublications"));
+		}
+
+		class Translator : ICommandTranslator
+		{
+			public SqlConnection Connection;
+			public SqlCommand TranslateCommand(SqlCommand cmd) { cmd.Connection = Connection; return cmd; }
+		}
+
+		[Fact]
+		public void Managers_on_a_translator_publicate_and_read_through_its_connection()
+		{
+			var s = new StorageManager(Dir());
+			var pm = new PublicationsManager(Dir());
+			pm.BuildCompiledPluginsPublication("через транслятор", s.ReportSectionsManager, s.ReportProjectsManager);
+			s.ReferencesManager.CompiledManager.CompileProject();
+			var packet = Path.Combine(Dir(), "refs.zip");
+			using (var src = s.ReferencesManager.CompiledManager.GetLastCompiledReferencePacket()) using (var fs = File.Create(packet)) src.CopyTo(fs);
+			using (var c = new SqlConnection(_db.ConnectionString))
+			{
+				c.Open();
+				var plugins = new PluginsDBPublicationManager(new Translator { Connection = c });
+				var refs = new ReferencesDBPublicationManager(new Translator { Connection = c });
+				plugins.Publicate(pm);
+				refs.PublicateReference(packet);
+				Assert.Equal("1 1", plugins.GetPublicationId() + " " + refs.GetPublicationId());
+				Assert.Equal("через транслятор", plugins.GetPublicationDescription().Description);
+				Assert.Equal(new Version(1, 0, 0, 0), refs.GetCurrentReferencesInfo().Version);
+				Assert.Equal(Bytes(pm.GetPublicationContent), Bytes(plugins.GetPublicationContent));
+				Assert.Equal(ConnectionState.Open, c.State);
+			}
 		}
 
 		[Fact]

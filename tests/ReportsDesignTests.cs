@@ -145,6 +145,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Cloned_project_is_saved_with_its_descriptions_icon_and_items()
+		{
+			var dir = NewDir();
+			var s = new StorageManager(dir);
+			var p = NewCompiledProject(s, "rep");
+			p.ExtendedItems.Add(new ReportItemExtendedInfo { NodeId = "n1", TypeId = "Документ" });
+			s.ReportProjectsManager.CloneProject("rep", "rep2", "Копия: ");
+			var clone = new StorageManager(dir).ReportProjectsManager.GetReportProjectInfo("rep2");
+			Assert.Equal("Копия: Отчет rep", clone.ShortDescription);
+			Assert.Equal(24, clone.Icon.Width);
+			Assert.Equal("n1", clone.ExtendedItems.Single().NodeId);
+		}
+
+		[Fact]
 		public void ImportProject_over_existing_project_keeps_a_backup_and_replaces_items()
 		{
 			var dir = NewDir();
@@ -188,6 +202,15 @@ namespace Tests
 			wm.UninstallWorkControl(RdTestWorkControl.Id);
 			Assert.Empty(wm.GetInstalledWorkControls());
 			Assert.Null(wm.GetWorkControlInfo(RdTestWorkControl.Id));
+		}
+
+		[Fact]
+		public void Work_controls_trash_is_cleaned_before_the_manager_is_returned()
+		{
+			var dir = NewDir();
+			Directory.CreateDirectory(Path.Combine(dir, "мусор"));
+			new WorkControlsManager(dir);
+			Assert.False(Directory.Exists(Path.Combine(dir, "мусор")));
 		}
 
 		[Fact]
@@ -399,6 +422,17 @@ namespace Tests
 			pm.BuildCompiledPluginsPublication("", s.ReportSectionsManager, s.ReportProjectsManager, PublicationLevel.Public);
 			Assert.Equal(new[] { "rep1" }, new SinglePublication(Extract(pm.GetCurrentPublicationContent())).GetPlugins().Select(x => x.Id));
 			Assert.Null(pm.GetCurrentPublicationPluginInstallPacket("rep2"));
+		}
+
+		[Fact]
+		public void Publications_manager_without_publication_or_plugin_gives_no_description_and_refuses_to_copy()
+		{
+			var s = new StorageManager(NewDir());
+			var pm = new PublicationsManager(NewDir());
+			Assert.Null(pm.GetPublicationDescription());
+			Assert.Throws<Exception>(() => pm.GetPublicationContent(new MemoryStream()));
+			pm.BuildCompiledPluginsPublication("", s.ReportSectionsManager, s.ReportProjectsManager);
+			Assert.Throws<Exception>(() => pm.GetPublicatedPluginInstallPacket("нет", new MemoryStream()));
 		}
 
 		[Fact]

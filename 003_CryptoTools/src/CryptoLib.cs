@@ -99,7 +99,10 @@ namespace CryptoTools
                 gc.pkcs12 = cert;
 
                 var content = new byte[fs.Length];
-                fs.Read(content, 0, content.Length);
+                // Read may return fewer bytes than asked, so it is repeated until the buffer is full.
+                int offset = 0, readed;
+                while (offset < content.Length && (readed = fs.Read(content, offset, content.Length - offset)) > 0)
+                    offset += readed;
 
                 gc.input = content;
                 gc.password = certificatePassword;

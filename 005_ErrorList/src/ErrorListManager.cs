@@ -262,7 +262,8 @@ namespace ErrorList
             }
             Cell icell = new Cell(text);
             // Scaled to 16 by 16 to fit the 20-pixel row height.
-            icell.Image = new Bitmap(icon.ToBitmap(), 16, 16);
+            using (Bitmap iconBitmap = icon.ToBitmap())
+                icell.Image = new Bitmap(iconBitmap, 16, 16);
             icell.View = _cellView;
             return icell;
         }

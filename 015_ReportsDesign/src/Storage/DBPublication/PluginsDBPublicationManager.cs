@@ -131,8 +131,8 @@ namespace ReportsDesign.Storage.DBPublication
         /// </summary>
         private readonly string _connectionString = null;
         /// <summary>
-        /// When this is set, _connectionString is null, so GetPublicationId and Publicate, which
-        /// open a SqlConnection directly, work only with the string constructor.
+        /// When this is set, _connectionString is null and every method runs on the translator's
+        /// connection, which it leaves open.
         /// </summary>
         private readonly ICommandTranslator _commandTranslator = null;
 
@@ -180,27 +180,30 @@ namespace ReportsDesign.Storage.DBPublication
         /// <returns></returns>
         public string GetPublicationId()
         {
-            using (SqlConnection con = new SqlConnection(_connectionString))
+            using (SqlCommand connectionCommand = new SqlCommand())
             {
                 string selectedField=IdFieldName;
                 string command = GetCommandSelectPublicationField(selectedField);
-                con.Open();
+                // The translator's connection, or a new one opened from the connection string.
+                SqlConnection con = initCommand(connectionCommand).Connection;
                 try
                 {
                     using (SqlCommand cmd = new SqlCommand(command, con))
                     {
                         // Only the first joined row is read. The id column is read with GetInt32,
                         // so it must be an int column.
-                        SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.SequentialAccess);
-                        // A null return means no publication is current, either because the
-                        // pointer table is empty or because it points at a missing row.
-                        if (!reader.Read()) return null;
-                        return reader.GetInt32(0).ToString();
+                        using (SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.SequentialAccess))
+                        {
+                            // A null return means no publication is current, either because the
+                            // pointer table is empty or because it points at a missing row.
+                            if (!reader.Read()) return null;
+                            return reader.GetInt32(0).ToString();
+                        }
                     }
                 }
                 finally
                 {
-                    con.Close();
+                    disposeCommand(connectionCommand);
                 }
             }
         }
@@ -218,9 +221,10 @@ namespace ReportsDesign.Storage.DBPublication
             if (pubDescr == null)
                 throw new Exception("Нет опубликованных модулей для заливки в БД");
 
-            using (SqlConnection con = new SqlConnection(_connectionString))
+            using (SqlCommand connectionCommand = new SqlCommand())
             {
-                con.Open();
+                // The translator's connection, or a new one opened from the connection string.
+                SqlConnection con = initCommand(connectionCommand).Connection;
                 try
                 {
                     string tableName = TableName;
@@ -364,7 +368,7 @@ namespace ReportsDesign.Storage.DBPublication
                 }
                 finally
                 {
-                    con.Close();
+                    disposeCommand(connectionCommand);
                 }
             }
         }
@@ -405,17 +409,19 @@ namespace ReportsDesign.Storage.DBPublication
             cmd = initCommand(cmd);
             try
             {
-                // The reader is not disposed explicitly; it is released together with its command
-                // and connection in the finally block.
-                SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.SequentialAccess);
-                if (!reader.Read())
-                    throw new Exception("Информация о публикации отсутствует");
-
-                // The whole binary value is loaded into memory; SequentialAccess gives no
-                // streaming gain here because only one column is read.
-                using (MemoryStream stream = new MemoryStream(reader.GetSqlBinary(0).Value))
+                // The reader is closed before the finally block, so a translator's connection is
+                // free for its next command.
+                using (SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.SequentialAccess))
                 {
-                    return XmlStorer<PublicationDescription>.LoadFrom(stream);
+                    if (!reader.Read())
+                        throw new Exception("Информация о публикации отсутствует");
+
+                    // The whole binary value is loaded into memory; SequentialAccess gives no
+                    // streaming gain here because only one column is read.
+                    using (MemoryStream stream = new MemoryStream(reader.GetSqlBinary(0).Value))
+                    {
+                        return XmlStorer<PublicationDescription>.LoadFrom(stream);
+                    }
                 }
             }
             finally
@@ -437,13 +443,15 @@ namespace ReportsDesign.Storage.DBPublication
             cmd = initCommand(cmd);
             try
             {
-                SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.SequentialAccess);
-                if (!reader.Read())
-                    throw new Exception("Информация о публикации отсутствует");
-
-                using (MemoryStream stream = new MemoryStream(reader.GetSqlBinary(0).Value))
+                using (SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.SequentialAccess))
                 {
-                    FileSystemTools.CopyStream(stream, outputStream);
+                    if (!reader.Read())
+                        throw new Exception("Информация о публикации отсутствует");
+
+                    using (MemoryStream stream = new MemoryStream(reader.GetSqlBinary(0).Value))
+                    {
+                        FileSystemTools.CopyStream(stream, outputStream);
+                    }
                 }
             }
             finally
@@ -476,14 +484,16 @@ namespace ReportsDesign.Storage.DBPublication
             
             try
             {
-                SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.SequentialAccess);
-                // An unknown plugin id, or no current publication, ends in the same exception.
-                if (!reader.Read())
-                    throw new Exception("Установочный пакет для указанного плагина отсутствует");
-
-                using (MemoryStream stream = new MemoryStream(reader.GetSqlBinary(0).Value))
+                using (SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.SequentialAccess))
                 {
-                    FileSystemTools.CopyStream(stream, outputStream);
+                    // An unknown plugin id, or no current publication, ends in the same exception.
+                    if (!reader.Read())
+                        throw new Exception("Установочный пакет для указанного плагина отсутствует");
+
+                    using (MemoryStream stream = new MemoryStream(reader.GetSqlBinary(0).Value))
+                    {
+                        FileSystemTools.CopyStream(stream, outputStream);
+                    }
                 }
             }
             finally

@@ -75,8 +75,8 @@ namespace ReportsDesign.Storage.DBPublication
         }
 
         /// <summary>
-        /// With this constructor the connection string stays null, so only the translator-based
-        /// queries work; GetPublicationId and PublicateReference open their own connection from it.
+        /// With this constructor the connection string stays null; every method runs on the
+        /// translator's connection, which it leaves open.
         /// </summary>
         public ReferencesDBPublicationManager(ICommandTranslator commandTranslator)
         {
@@ -89,26 +89,29 @@ namespace ReportsDesign.Storage.DBPublication
         /// </summary>
         public string GetPublicationId()
         {
-            using (SqlConnection connection = new SqlConnection(_connectionString))
+            using (SqlCommand connectionCommand = new SqlCommand())
             {
                 string fieldName = IdFieldName;
                 string cmdSelectField = this.GetCommandSelectField(fieldName);
-                connection.Open();
+                // The translator's connection, or a new one opened from the connection string.
+                SqlConnection connection = initCommand(connectionCommand).Connection;
                 try
                 {
                     using (SqlCommand cmd = new SqlCommand(cmdSelectField, connection))
                     {
-                        SqlDataReader reader = cmd.ExecuteReader(System.Data.CommandBehavior.SequentialAccess);                        
-                        if (!reader.Read())
+                        using (SqlDataReader reader = cmd.ExecuteReader(System.Data.CommandBehavior.SequentialAccess))
                         {
-                            return null;
+                            if (!reader.Read())
+                            {
+                                return null;
+                            }
+                            return reader.GetInt32(0).ToString();
                         }
-                        return reader.GetInt32(0).ToString();
                     }
                 }
                 finally
                 {
-                    connection.Close();
+                    disposeCommand(connectionCommand);
                 }
             }
         }        
@@ -142,7 +145,8 @@ namespace ReportsDesign.Storage.DBPublication
 
         private void disposeCommand(SqlCommand cmd)
         {
-            if (cmd.Connection != null)
+            // Only the connection opened by initCommand is disposed; the translator's stays its own.
+            if (_commandTranslator == null)
                 cmd.Connection.Dispose();
             cmd.Dispose();
         }
@@ -155,16 +159,18 @@ namespace ReportsDesign.Storage.DBPublication
             cmd = initCommand(cmd);
             try
             {
-            // Only the first row is read, so one row in the link table is assumed.
-            SqlDataReader reader = cmd.ExecuteReader(System.Data.CommandBehavior.SequentialAccess);
-            if (!reader.Read())
-            {
-                throw new Exception("Справочники не опубликованы");
-            }
-                // The info column stores the XML-serialized CompiledReferenceInfo as binary.
-                using (MemoryStream mem = new MemoryStream(reader.GetSqlBinary(0).Value))
+                // Only the first row is read, so one row in the link table is assumed.
+                using (SqlDataReader reader = cmd.ExecuteReader(System.Data.CommandBehavior.SequentialAccess))
                 {
-                    return XmlStorer<CompiledReferenceInfo>.LoadFrom(mem);
+                    if (!reader.Read())
+                    {
+                        throw new Exception("Справочники не опубликованы");
+                    }
+                    // The info column stores the XML-serialized CompiledReferenceInfo as binary.
+                    using (MemoryStream mem = new MemoryStream(reader.GetSqlBinary(0).Value))
+                    {
+                        return XmlStorer<CompiledReferenceInfo>.LoadFrom(mem);
+                    }
                 }
             }
             finally
@@ -184,14 +190,16 @@ namespace ReportsDesign.Storage.DBPublication
             cmd = initCommand(cmd);
             try
             {
-                SqlDataReader reader = cmd.ExecuteReader(System.Data.CommandBehavior.SequentialAccess);
-                if (!reader.Read())
+                using (SqlDataReader reader = cmd.ExecuteReader(System.Data.CommandBehavior.SequentialAccess))
                 {
-                    throw new Exception("Справочники не опубликованы");
-                }
-                using (MemoryStream mem = new MemoryStream(reader.GetSqlBinary(0).Value))
-                {
-                    FileSystemTools.CopyStream(mem, writeableStream);
+                    if (!reader.Read())
+                    {
+                        throw new Exception("Справочники не опубликованы");
+                    }
+                    using (MemoryStream mem = new MemoryStream(reader.GetSqlBinary(0).Value))
+                    {
+                        FileSystemTools.CopyStream(mem, writeableStream);
+                    }
                 }
             }
             finally
@@ -214,14 +222,16 @@ namespace ReportsDesign.Storage.DBPublication
                     {
                         using (TempDirectoryHolder unpacketed = new TempDirectoryHolder())
                         {
-                            using (SqlConnection connection = new SqlConnection(_connectionString))
+                            using (SqlCommand connectionCommand = new SqlCommand())
                             {
                                 PacketManager.ExtractPacketToFolder(compiledReferencesPacketFile, unpacketed.DirectoryPath);
                                 CompiledReference reference = new CompiledReference(unpacketed.DirectoryPath);
                                 ICompiledReferenceInfo refInfo = reference.Info;
                                 CompiledReferenceInfo info = new CompiledReferenceInfo(refInfo);
 
-                                connection.Open();
+                                // The translator's connection, or a new one opened from the
+                                // connection string.
+                                SqlConnection connection = initCommand(connectionCommand).Connection;
                                 try
                                 {
                                     string publicationTable = TableName;
@@ -265,7 +275,7 @@ namespace ReportsDesign.Storage.DBPublication
                                 }
                                 finally
                                 {
-                                    connection.Close();
+                                    disposeCommand(connectionCommand);
                                 }
                             }
                         }

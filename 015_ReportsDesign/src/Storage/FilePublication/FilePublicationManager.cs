@@ -100,8 +100,16 @@ namespace ReportsDesign.Storage.FilePublication
 			wrapInvalidPacketOnError( delegate()
 			{
 				// The whole archive is unpacked once, here. Every getter after this reads only
-				// from the temp folder.
-				PacketManager.ExtractPacketToFolder( publicationFile, _tmpDir.ToString() );
+				// from the temp folder, which is removed at once if unpacking fails.
+				try
+				{
+					PacketManager.ExtractPacketToFolder( publicationFile, _tmpDir.ToString() );
+				}
+				catch
+				{
+					_tmpDir.Dispose();
+					throw;
+				}
 			} );
 		}
 

@@ -212,20 +212,24 @@ namespace ReportsDesign.Storage.Publications
 		}
 
 		/// <summary>
-		/// Copies the current description; with no publication the value passed on is null.
+		/// Copies the current description; null when nothing has been published yet.
 		/// </summary>
 		public PublicationDescription GetPublicationDescription()
 		{
-			return new PublicationDescription(GetCurrentPublicationDescription());
+			var current = GetCurrentPublicationDescription();
+			return current == null ? null : new PublicationDescription(current);
 		}
 
 		/// <summary>
-		/// Copies the current publication zip into the given stream and closes the file afterwards.
+		/// Copies the current publication zip into the given stream and closes the file afterwards;
+		/// throws when nothing has been published.
 		/// </summary>
 		public void GetPublicationContent(Stream outputStream)
 		{
 			using (var pubContent = GetCurrentPublicationContent())
 			{
+				if (pubContent == null)
+					throw new Exception("Информация о публикации отсутствует");
 				FileSystemTools.CopyStream(pubContent, outputStream);
 			}
 		}
@@ -234,6 +238,8 @@ namespace ReportsDesign.Storage.Publications
 		{
 			using (var pluginInstall = GetCurrentPublicationPluginInstallPacket(pluginId))
 			{
+				if (pluginInstall == null)
+					throw new Exception("Установочный пакет для указанного плагина отсутствует");
 				FileSystemTools.CopyStream(pluginInstall, outputStream);
 			}
 		}

@@ -115,14 +115,14 @@ namespace ReportsDesign.Storage.References
         #region Compilation
 
         /// <summary>
-        /// The project is marked unmodified before the index is saved, so a failed save leaves the
-        /// project clean while the build is not recorded on disk.
+        /// The project is marked unmodified only after the index is saved, so a failed save leaves
+        /// the project modified.
         /// </summary>
         private void RegisterBuild(CompiledReferenceFileInfo refFileInfo)
         {
-            _handlingProject.FixateAsUnmodified();
             _compiledReferencesInfo.Insert(0, refFileInfo);
             SaveInfo();
+            _handlingProject.FixateAsUnmodified();
         }
 
 

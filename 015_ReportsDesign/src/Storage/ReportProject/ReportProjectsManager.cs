@@ -540,6 +540,7 @@ namespace ReportsDesign.Storage.ReportProject
                 GetReportProjectTemplateFile(trpi.DirectoryName),
                 true);
             trpi.SetNeedRebuild();
+            Save();
 
             return trpi;
         }
