@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using UpdateManager;
+using UpdateManager.Updater;
 using UpdateManager.Updater.Enums;
+using UpdateManager.Updater.Exceptions;
 using UpdateManager.Updater.UpdateWorkers;
 using WebProxyManager;
 using Xunit;
@@ -88,6 +94,69 @@ namespace Tests
 			manager.DoUpdate();
 			manager.CommitUpdates();
 			Assert.Equal("2.0.0.0", net.CurrentVersion);
+		}
+
+		[Fact]
+		public void BusyFileGoesStraightToTheConflictHandler()
+		{
+			string app = Path.Combine(_dir, "app"), work = Path.Combine(_dir, "work");
+			Directory.CreateDirectory(app);
+			Directory.CreateDirectory(work);
+			File.WriteAllText(Path.Combine(work, "a.txt"), "new");
+			File.WriteAllText(Path.Combine(app, "a.txt"), "old");
+			var manager = new UpdateManager.Updater.UpdateManager { WorkFolder = app, Worker = new LocalUpdateWorker { WorkFolder = work } };
+			string conflict = null;
+			manager.ConflictDetected += (s, e) => { conflict = e.Message; e.DialogResult = DialogResult.Cancel; };
+			using (new FileStream(Path.Combine(app, "a.txt"), FileMode.Open, FileAccess.Read, FileShare.None))
+			{
+				// Off the UI thread, as FrmUpdater runs it: nothing may wait for a click before the handler answers.
+				var prepare = Task.Run(() => manager.Prepare());
+				Assert.IsType<ActionAbortedException>(Assert.Throws<AggregateException>(() => prepare.Wait(10000)).InnerException);
+			}
+			Assert.Equal(Path.Combine(app, "a.txt"), conflict);
+		}
+
+		[Fact]
+		public void VersionsWithMorePartsCompareAsNewerWhenTheLeadingPartsAreEqual()
+		{
+			Assert.Equal(1, VersionComparer.Compare("2.0.0.1", "2.0.0"));
+			Assert.Equal(-1, VersionComparer.Compare("2.0", "2.0.0.1"));
+		}
+
+		[Fact]
+		public void ActivationDuringTheRecheckAfterProxyAuthorizationShowsTheWindow()
+		{
+			var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			ProgramStateParams.IsBackgroundMode = true;
+			bool canStart;
+			var form = new FrmStartup(out canStart) { ShowInTaskbar = false };
+			var checker = (BackgroundWorker)typeof(FrmStartup).GetField("bwUpdateChecker", flags).GetValue(form);
+			var service = ((NetworkUpdateWorker)typeof(FrmStartup).GetField("_networkUpdateWorker", flags).GetValue(form)).UpdateService;
+			var silent = new TcpListener(IPAddress.Loopback, 0);
+			try
+			{
+				// The background start's check fails and the form stays in the tray.
+				service.Url = "http://127.0.0.1:" + FreePort() + "/Service.asmx";
+				form.Show();
+				while (checker.IsBusy) Application.DoEvents();
+				// As when that check met a proxy asking for authorization; the recheck then waits on a server that never answers.
+				ProgramStateParams.UpdateCheckActionState = UpdateCheckActionState.AuthentificationRequired;
+				silent.Start();
+				service.Url = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/Service.asmx";
+				var activate = typeof(FrmStartup).GetMethod("ActivateProgressForm", flags);
+				activate.Invoke(form, null);
+				activate.Invoke(form, null); // a second launch meanwhile
+				Assert.True(form.Visible);
+				typeof(FrmStartup).GetField("_cancelPending", flags).SetValue(form, true);
+				while (checker.IsBusy) Application.DoEvents();
+			}
+			finally
+			{
+				silent.Stop();
+				form.Dispose();
+				ProgramStateParams.IsBackgroundMode = false;
+				ProgramStateParams.UpdateCheckActionState = UpdateCheckActionState.InAction;
+			}
 		}
 
 		[Fact]

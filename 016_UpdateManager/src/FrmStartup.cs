@@ -341,7 +341,9 @@ namespace UpdateManager
                 Activate();
                 BringToFront();
                 // Safe to restart because AuthentificationRequired is set only after the previous
-                // run completed. RunWorkerAsync throws if the worker is still busy.
+                // run completed. The state goes back to InAction, so an activation while this run
+                // lasts only shows the form: RunWorkerAsync throws if the worker is still busy.
+                ProgramStateParams.UpdateCheckActionState = UpdateCheckActionState.InAction;
                 bwUpdateChecker.RunWorkerAsync();
                 return;
             }

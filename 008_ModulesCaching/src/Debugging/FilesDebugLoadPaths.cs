@@ -29,8 +29,7 @@ namespace ModulesCaching.Debugging
 
                 if (File.Exists(file))
                 {
-                    var reader = new StreamReader(file);
-
+                    using (var reader = new StreamReader(file))
                     while (true)
                     {
                         var line = reader.ReadLine();

@@ -34,7 +34,11 @@ namespace ModulesCaching.PluginsCache
 
                     using (Stream imageStream = new FileStream(imagePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
-                        _pluginIcon = Image.FromStream(imageStream);
+                        // GDI+ reads the source stream for the image's whole life, so the image gets
+                        // a copy in memory that stays open, and the file itself is closed here.
+                        var imageCopy = new MemoryStream();
+                        imageStream.CopyTo(imageCopy);
+                        _pluginIcon = Image.FromStream(imageCopy);
                     }
                 }
                 catch (Exception e)

@@ -296,6 +296,7 @@ namespace ModulesCaching.PluginsCache
             }
             catch
             {
+                _installedPackets.Remove(packet);
                 PluginSdk.Persistance.FileSystemTools.SafelyRemoveDirectory(packetDirectory);
                 throw;
             }

@@ -200,6 +200,8 @@ namespace ModulesCaching.PluginsCache
             PacketManager.ExtractPacketToFolder(lastPublicationFile, directoryPath);
 
             SinglePublication publication = null;
+            var oldPublication = _cachedPublication;
+            var oldDirName = _descriptor.DirectoryName;
 
             try
             {
@@ -211,7 +213,6 @@ namespace ModulesCaching.PluginsCache
                 if (!refreshIsneed)
                     throw new Exception("Список плагинов в актуальном состоянии и не требует обновления");
 
-                var oldDirName = _descriptor.DirectoryName;
                 _cachedPublication = publication;
                 _descriptor.DirectoryName = directory;
 
@@ -224,6 +225,8 @@ namespace ModulesCaching.PluginsCache
             }
             catch
             {
+                _cachedPublication = oldPublication;
+                _descriptor.DirectoryName = oldDirName;
                 FileSystemTools.SafelyRemoveDirectory(directoryPath);
                 throw;
             }

@@ -113,6 +113,8 @@ namespace ModulesCaching.PluginsCache
                                                                                     DateTime.Now));
             string directoryToCache = GetCachedReferencesDirectory(tempDescriptor.DirectoryName);
             Directory.CreateDirectory(directoryToCache);
+            CompiledReference previousReferences = _references;
+            CachedReferencesDescriptor previousDescriptor = _descriptor;
             
             try
             {
@@ -121,7 +123,6 @@ namespace ModulesCaching.PluginsCache
                 
                 // The descriptor switches only after the new package has loaded, so a bad package
                 // never becomes the recorded one.
-                CachedReferencesDescriptor previousDescriptor = _descriptor;
                 _descriptor = tempDescriptor;
                 save();
 
@@ -137,8 +138,10 @@ namespace ModulesCaching.PluginsCache
             }
             catch
             {
-                // Any failure deletes the partly written new folder and rethrows; the descriptor
-                // in memory may already point at it if save failed.
+                // Any failure deletes the partly written new folder and rethrows; the package and
+                // descriptor in memory go back to the previous ones, whose folder is still there.
+                _references = previousReferences;
+                _descriptor = previousDescriptor;
                 FileSystemTools.SafelyRemoveDirectory(directoryToCache);
                 throw;
             }

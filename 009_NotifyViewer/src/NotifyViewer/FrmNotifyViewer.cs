@@ -88,9 +88,16 @@ namespace NotifyViewer
 		{
 			string tempFilePath = Path.GetTempFileName();
 			// The signature is stripped into a temp file; the report is loaded from that copy,
-			// never from the signed original.
-			CryptoLib.UnsignFile(path, tempFilePath);
-			LoadFromFile(tempFilePath);
+			// never from the signed original, and the copy is deleted afterwards.
+			try
+			{
+				CryptoLib.UnsignFile(path, tempFilePath);
+				LoadFromFile(tempFilePath);
+			}
+			finally
+			{
+				File.Delete(tempFilePath);
+			}
 		}
 
 		/// <summary>

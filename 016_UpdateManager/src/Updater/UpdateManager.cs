@@ -135,7 +135,6 @@ namespace UpdateManager.Updater
                         prepareInfo.Exceptions.Add(eGetProcessName);
                     }
                     checkCancelPending();
-                    MessageBox.Show(ex.ToString());
                     ConflictDetectedEventArgs e1 = fireConflictDetected(cf.FileName, new Exception("Файл занят другим приложением."),
                                                                         DialogResult.Retry);
                     // Without a subscriber the exception stays in prepareInfo and checking moves
@@ -150,8 +149,8 @@ namespace UpdateManager.Updater
                             i--;
                             break;
                         case DialogResult.Cancel:
-                            throw new ActionAbortedException(string.Format("Файл \"{0}\" занят другим приложением.", cf.FileName), ex);
                         case DialogResult.Abort:
+                            throw new ActionAbortedException(string.Format("Файл \"{0}\" занят другим приложением.", cf.FileName), ex);
                         default:
                             Debug.Assert(false);
                             break;
@@ -334,8 +333,8 @@ namespace UpdateManager.Updater
                             i--;
                             break;
                         case DialogResult.Cancel:
-                            throw new ActionAbortedException(_fileList[i].FileName, ex);
                         case DialogResult.Abort:
+                            throw new ActionAbortedException(_fileList[i].FileName, ex);
                         default:
                             Debug.Assert(false);
                             break;

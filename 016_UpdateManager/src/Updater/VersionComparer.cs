@@ -20,16 +20,19 @@ namespace UpdateManager.Updater
             string[] v1 = version1.Split('.');
             string[] v2 = version2.Split('.');
 
-            for (int i = 0; i < v1.Length; i++)
+            // Недостающие части более короткой версии считаются нулями
+            for (int i = 0; i < System.Math.Max(v1.Length, v2.Length); i++)
             {
-                if (int.Parse(v1[i]) > int.Parse(v2[i]))
+                int p1 = i < v1.Length ? int.Parse(v1[i]) : 0;
+                int p2 = i < v2.Length ? int.Parse(v2[i]) : 0;
+                if (p1 > p2)
                 {
                     // v1 новее v2
                     return 1;
                 }
                 else
                 {
-                    if (int.Parse(v1[i]) < int.Parse(v2[i]))
+                    if (p1 < p2)
                     {
                         // v2 новее v1
                         return -1;

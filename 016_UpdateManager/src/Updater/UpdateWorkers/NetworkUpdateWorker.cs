@@ -182,7 +182,8 @@ namespace UpdateManager.Updater.UpdateWorkers
             string url = _updateService.GetFileUrl(fileID.ToString());
 
             _fileDownloader.Proxy = _updateService.Proxy;
-            _fileDownloader.Download(url, GetSuperTempPath());
+            string tempPath = GetSuperTempPath();
+            _fileDownloader.Download(url, tempPath);
 
             using (FileStream fs_in = new FileStream(_fileDownloader.DownloadingTo, FileMode.Open))
                 using (FileStream fs_out = new FileStream(_fileDownloader.DownloadingTo + ".out", FileMode.Create))
@@ -191,7 +192,10 @@ namespace UpdateManager.Updater.UpdateWorkers
                     CopyStream(inStream, fs_out);
                 }
 
-            return File.ReadAllBytes(_fileDownloader.DownloadingTo + ".out");
+            byte[] data = File.ReadAllBytes(_fileDownloader.DownloadingTo + ".out");
+            // Скачанный и распакованный файлы больше не нужны - удаляем их вместе с временной папкой
+            Directory.Delete(tempPath, true);
+            return data;
         }
 
         /// <summary>
