@@ -578,8 +578,11 @@ namespace ReportContentManaging.Report.DataManager
 			_fileNameByItemId.Remove(streamId);
 			saveDataToListFile();
 			
-			zip.RemoveEntry(getZipFullPath(fileName));
-			saveZip();
+			lock (_syncRoot)
+			{
+				zip.RemoveEntry(getZipFullPath(fileName));
+				saveZip();
+			}
 		}
 
 
