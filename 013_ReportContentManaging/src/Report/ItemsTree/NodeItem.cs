@@ -280,7 +280,11 @@ namespace ReportContentManaging.Report.ItemsTree
 					return null;
 				dataManager.GetStreamData(IconStreamId, delegate(Stream stream)
 				{
-					_icon = Image.FromStream(stream);
+					// The store closes its stream after this call, and GDI+ reads the source for
+					// the image's whole life, so the image gets a copy in memory.
+					var iconCopy = new MemoryStream();
+					stream.CopyTo(iconCopy);
+					_icon = Image.FromStream(iconCopy);
 				});
 				return _icon;
 			}
