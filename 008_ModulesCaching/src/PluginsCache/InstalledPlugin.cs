@@ -38,6 +38,7 @@ namespace ModulesCaching.PluginsCache
                         // a copy in memory that stays open, and the file itself is closed here.
                         var imageCopy = new MemoryStream();
                         imageStream.CopyTo(imageCopy);
+                        imageCopy.Position = 0;
                         _pluginIcon = Image.FromStream(imageCopy);
                     }
                 }

@@ -284,6 +284,7 @@ namespace ReportContentManaging.Report.ItemsTree
 					// the image's whole life, so the image gets a copy in memory.
 					var iconCopy = new MemoryStream();
 					stream.CopyTo(iconCopy);
+					iconCopy.Position = 0;
 					_icon = Image.FromStream(iconCopy);
 				});
 				return _icon;
