@@ -1,4 +1,4 @@
-// Tests of 001 AttachedReports: the ucAttachedReport work control in a host made here (IPluginHost + IEmbeddedReportHost).
+// Tests of AttachedReports: the ucAttachedReport work control in a host made here (IPluginHost + IEmbeddedReportHost).
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -193,7 +193,7 @@ namespace Tests
 	public class AttachedReportDbTests
 	{
 		readonly SqlServerFixture _db;
-		public AttachedReportDbTests(SqlServerFixture db) { _db = db; db.RunSql("001_AttachedReports/sql/AttachedReportInfo.sql"); }
+		public AttachedReportDbTests(SqlServerFixture db) { _db = db; db.RunSql("AttachedReports/sql/AttachedReportInfo.sql"); }
 
 		[Fact]
 		public void SaveInfoToDB_inserts_the_info_row_of_a_node_with_info()

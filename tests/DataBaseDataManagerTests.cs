@@ -15,7 +15,7 @@ namespace Tests
 	public class DataBaseDataManagerTests
 	{
 		readonly SqlServerFixture _db;
-		public DataBaseDataManagerTests(SqlServerFixture db) { _db = db; db.RunSql("013_ReportContentManaging/sql/ReportData.sql"); }
+		public DataBaseDataManagerTests(SqlServerFixture db) { _db = db; db.RunSql("ReportContentManaging/sql/ReportData.sql"); }
 
 		static int _report = 100;
 		DataBaseDataManager New(int report) { return new DataBaseDataManager(_db.ConnectionString, "tbReportStreams", report); }

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// 006 against the SQL Server stand-in: reference books loaded from tables, the data set builder importing a table.
+	// LANLALOR.CodeAPI against the SQL Server stand-in: reference books loaded from tables, the data set builder importing a table.
 	[Collection("SqlServer")]
 	public class LanlalorDBTests
 	{
@@ -21,7 +21,7 @@ namespace Tests
 		{
 			_db = db;
 			if (_seeded) return;
-			db.RunSql("006_LANLALORCodeAPI/sql/References.sql");
+			db.RunSql("LANLALOR.CodeAPI/sql/References.sql");
 			Sql("tbRef_KatoCountries", 1, "Казахстан ", null);
 			Sql("tbRef_KatoCountries", 2, "Россия", null);
 			Sql("tbRef_KatoObl", 11, "Алматинская", 1);

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Shared input for the 006 tests: reference books written as XML files, a client table, a key generator.
+	// Shared input for the LANLALOR.CodeAPI tests: reference books written as XML files, a client table, a key generator.
 	public static class Lanlalor
 	{
 		static string It(object v, string text, string desc, params string[] kids)

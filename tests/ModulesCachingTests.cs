@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Tests
 {
-	// 008: the client plug-in cache, fed with packets and publications made by 015.
+	// ModulesCaching: the client plug-in cache, fed with packets and publications made by ReportsDesign.
 	public class ModulesCachingTests
 	{
 		static string NewDir()

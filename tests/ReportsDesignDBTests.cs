@@ -22,7 +22,7 @@ namespace Tests
 		readonly SqlServerFixture _db;
 		public ReportsDesignDBTests(SqlServerFixture db)
 		{
-			_db = db; db.RunSql("015_ReportsDesign/sql/Publications.sql");
+			_db = db; db.RunSql("ReportsDesign/sql/Publications.sql");
 			Sql("delete from tbPluginsPublications; delete from tbPluginsInstallPackets; delete from tbReferencesPublications; update tbCurrentPublicationIds set flPluginsPublicationId = NULL, flReferencesPublicationId = NULL");
 		}
 

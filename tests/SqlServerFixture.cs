@@ -30,7 +30,7 @@ namespace Tests
 			ConnectionString = "Data Source=127.0.0.1," + port + ";Initial Catalog=reports;User ID=sa;Password=x";
 		}
 
-		// Runs a .sql file (path from the repository root, e.g. "013_ReportContentManaging/sql/ReportData.sql") once per fixture.
+		// Runs a .sql file (path from the repository root, e.g. "ReportContentManaging/sql/ReportData.sql") once per fixture.
 		public void RunSql(string repoPath)
 		{
 			if (!_done.Add(repoPath)) return;

@@ -11,14 +11,14 @@ using Xunit;
 
 namespace Tests
 {
-	// 016 DataBaseUpdateWorker against the SQL Server stand-in, driven by UpdateManager as FrmUpdater drives a worker.
+	// UpdateManager's DataBaseUpdateWorker against the SQL Server stand-in, driven by UpdateManager as FrmUpdater drives a worker.
 	[Collection("SqlServer")]
 	public class UpdateManagerDBTests : IDisposable
 	{
 		readonly SqlServerFixture _db;
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "umdb_" + Guid.NewGuid().ToString("N"));
 		static int _id = 10;
-		public UpdateManagerDBTests(SqlServerFixture db) { _db = db; db.RunSql("016_UpdateManager/sql/UpdateScheme.sql"); Directory.CreateDirectory(_dir); }
+		public UpdateManagerDBTests(SqlServerFixture db) { _db = db; db.RunSql("UpdateManager/sql/UpdateScheme.sql"); Directory.CreateDirectory(_dir); }
 		public void Dispose() { Directory.Delete(_dir, true); }
 
 		void Sql(string text, params object[] values)

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Tests
 {
-	// 016 UpdateManager against the update-service stand-in (stubs/UpdateService) on a free port.
+	// UpdateManager against the update-service stand-in (stubs/UpdateService) on a free port.
 	public class UpdateManagerTests : IDisposable
 	{
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "umtest_" + Guid.NewGuid().ToString("N"));

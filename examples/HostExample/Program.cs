@@ -103,7 +103,7 @@ namespace HostExample
 			var report = new ReportContentManager(Save(plugin.GetPluginTemplate(), Path.Combine(dir, "Отчет.rep")));
 			var node = report.NodeTree.Nodes[0].ChildNodes[0];
 
-			// The item's work control: from the plug-in's modules, or, when the control ships no modules in the packet (001's), from the host.
+			// The item's work control: from the plug-in's modules, or, when the control ships no modules in the packet (AttachedReports'), from the host.
 			IWorkControl wc = plugin.GetWorkControl(node.TypeId);
 			Console.WriteLine(wc != null ? "Рабочий контрол загружен из плагина" : "Модулей контрола '" + node.TypeId + "' в пакете нет: контрол поставляется с программой");
 			wc = wc ?? new ucAttachedReport();

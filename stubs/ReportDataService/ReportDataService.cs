@@ -1,6 +1,6 @@
-// Stand-in for the report-data web service that 018 WebReportDataManaging calls through IDataManagerService (SOAP 1.1,
+// Stand-in for the report-data web service that WebReportDataManaging calls through IDataManagerService (SOAP 1.1,
 // namespace http://tempuri.org/): HttpListener on 127.0.0.1:PORT answering the five operations from report files
-// ROOT/<pluginId>/<reportId>.rpt, opened read-only with 013's IonicZipDataManager; child sections get nonzero int ids.
+// ROOT/<pluginId>/<reportId>.rpt, opened read-only with ReportContentManaging's IonicZipDataManager; child sections get nonzero int ids.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the update web service that 016 UpdateManager calls (SOAP 1.1, namespace http://www.dramevan.kz/ApplicationUpdateService):
+// Stand-in for the update web service that UpdateManager calls (SOAP 1.1, namespace http://www.dramevan.kz/ApplicationUpdateService):
 // HttpListener on 127.0.0.1:PORT answering GetUpdateVersion, GetUpdateInfo, GetFileList and GetFileUrl from an update folder
 // ROOT/<application>/{version.txt, notes.txt, always.txt, files/...}, and serving each file deflated at /file/<id>.
 using System;
