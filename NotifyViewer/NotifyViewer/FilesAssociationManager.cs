@@ -32,7 +32,7 @@ namespace NotifyViewer
             if (!reportAssociation.Exists)
             {
                 reportAssociation.Create(progId);
-                reportAssociation.PerceivedType = PerceivedTypes.NONE;
+                reportAssociation.PerceivedType = PerceivedTypes.None;
             }
 
             // Reads the ProgID back from the association, which equals progId after the create or

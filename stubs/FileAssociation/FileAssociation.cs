@@ -5,7 +5,7 @@ using Microsoft.Win32;
 
 namespace BrendanGrant.Helpers.FileAssociation
 {
-	public enum PerceivedTypes { None, NONE = None }
+	public enum PerceivedTypes { None }
 
 	public class ProgramVerb
 	{
