@@ -106,8 +106,7 @@ namespace InstallActions
 
 			if (File.Exists(pluginsStorageZipPath))
 			{
-				FastZip z = new FastZip();
-				z.ExtractZip(pluginsStorageZipPath, pluginsStorageUnzipPath, null);
+				new FastZip().ExtractZip(pluginsStorageZipPath, pluginsStorageUnzipPath, null);
 			}
 		}
 	}
