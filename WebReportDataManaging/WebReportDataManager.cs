@@ -111,8 +111,7 @@ namespace WebReportDataManaging
 
             foreach (var dataManagerId in getChildDataManagerIdentifiers())
             {
-                var childDataManager = GetChildDataManager(dataManagerId);
-                childDataManager.ExportTo(dataManager.AddChildDataManager(dataManagerId));
+                GetChildDataManager(dataManagerId).ExportTo(dataManager.AddChildDataManager(dataManagerId));
             }
         }
 
