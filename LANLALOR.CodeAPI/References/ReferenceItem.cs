@@ -22,7 +22,7 @@ namespace LANLALOR.CodeAPI.References
         [XmlIgnore()]
         IReferenceItem IReferenceItem.Parent
         {
-            get { return (IReferenceItem)Parent; }
+            get { return Parent; }
         }
 
         #endregion
