@@ -74,8 +74,7 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource
                     cellErrors.Add(cellError);
                 }
             }
-            RowValidationError result = new RowValidationError(cellErrors.ToArray());
-            return result;
+            return new RowValidationError(cellErrors.ToArray());
         }
 
         public CellValidationError ValidateCell(DataColumn dataColumn, object value)
@@ -165,8 +164,7 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource
         public bool IsRegexMatch(string value, string pattern)
         {
             // A new Regex is built on every call. An invalid pattern throws ArgumentException.
-            Regex reg = new Regex(pattern);
-            return reg.IsMatch(value);
+            return new Regex(pattern).IsMatch(value);
         }
 
     }

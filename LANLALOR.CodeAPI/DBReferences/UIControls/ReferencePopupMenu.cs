@@ -16,8 +16,7 @@ namespace LANLALOR.CodeAPI.DBReferences.UIControls
         public ReferencePopupMenu()
         {
             ucReference = new ucReferenceControl();
-            ToolStripControlHost ucReferenceHost = new ToolStripControlHost(ucReference, "ucReference");
-            Items.Add(ucReferenceHost);
+            Items.Add(new ToolStripControlHost(ucReference, "ucReference"));
             ucReference.OkClicked += new EventHandler(ucReference_OkClicked);
         }
 

@@ -45,9 +45,8 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource.Tools
                 builder.InitialCatalog = tbxDataBase.Text;
                 builder.UserID = tbxUser.Text;
                 builder.Password = tbxPwd.Text;
-                string conStr = builder.ConnectionString;
 
-                _connection = new SqlConnection(conStr);
+                _connection = new SqlConnection(builder.ConnectionString);
 
                 LoadDBTablesToList();
             }
@@ -154,8 +153,7 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource.Tools
 				'Column_name'   = name,  
 				'Type'     = TYPE_NAME(xusertype),
 				'Length'    = CONVERT(int, length)
-			FROM syscolumns WHERE ID =(SELECT ID FROM sysobjects WHERE id = object_id(@tableName)  ) and number = 0" +
-                                                  "";
+			FROM syscolumns WHERE ID =(SELECT ID FROM sysobjects WHERE id = object_id(@tableName)  ) and number = 0";
 
             DataTable colsTable = new DataTable();
             SqlDataAdapter adapter = new SqlDataAdapter(query, _connection);

@@ -94,7 +94,6 @@ namespace LANLALOR.CodeAPI.Initializers.Database.DBReferences
                 {
                     string valueMember = nodeList[i].Attributes["ValueMember"].Value;
                     string displayMember = nodeList[i].Attributes["DisplayMember"].Value;
-					string descriptionMember = nodeList[i].Attributes["DescriptionMember"].Value;
 
                     ReferenceItem refItem = new ReferenceItem();
                     // String keys are trimmed, so "AB  " becomes "AB". Other types keep their
