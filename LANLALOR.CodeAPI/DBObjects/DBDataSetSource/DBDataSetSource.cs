@@ -57,17 +57,17 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource
 
                 foreach (DataRow row in _dsSource.Tables[tableName].Rows)
                 {
-                    bool b = true;
+                    bool matches = true;
                     for (int i = 0; i < keyFields.Length; i++)
                     {
                         // With no key fields, the first row matches.
                         if (!row[keyFields[i]].Equals(savingRow[keyFields[i]]))
                         {
-                            b = false;
+                            matches = false;
                             break;
                         }
                     }
-                    if (b)
+                    if (matches)
                     {
                         DataColumnCollection cols = _dsSource.Tables[tableName].Columns;
                         for (int i = 0; i < cols.Count; i++)
@@ -91,17 +91,17 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource
             for (int i = 0; i < _dsSource.Tables[tableName].Rows.Count; i++)
             {
                 DataRow row = _dsSource.Tables[tableName].Rows[i];
-                bool b = true;
+                bool matches = true;
                 for (int j = 0; j < keyValues.Length; j++)
                 {
                     // With an empty key array the first row is deleted.
                     if (!row[keyValues[j].Key].Equals(keyValues[j].Value))
                     {
-                        b = false;
+                        matches = false;
                         break;
                     }
                 }
-                if (b)
+                if (matches)
                 {
                     _dsSource.Tables[tableName].Rows.Remove(row);
                     find = true;
@@ -116,16 +116,16 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource
             for (int i = 0; i < _dsSource.Tables[tableName].Rows.Count; i++)
             {
                 DataRow row = _dsSource.Tables[tableName].Rows[i];
-                bool b = true;
+                bool matches = true;
                 for (int j = 0; j < keyValues.Length; j++)
                 {
                     if (!row[keyValues[j].Key].Equals(keyValues[j].Value))
                     {
-                        b = false;
+                        matches = false;
                         break;
                     }
                 }
-                if (b)
+                if (matches)
                     return row;
             }
             // A missing row throws rather than returning null.
