@@ -1,4 +1,4 @@
--- 006 DBReferenceInitializer: reference tables of its layout (flID value, flRu text; nested books bind flParentID to the parent's flID).
+-- DBReferenceInitializer: reference tables of its layout (flID value, flRu text; nested books bind flParentID to the parent's flID).
 CREATE TABLE tbRef_Kfs (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
 CREATE TABLE tbRef_Opf (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
 CREATE TABLE tbRef_OrderStatus (flID int NOT NULL PRIMARY KEY, flRu nvarchar(255) NOT NULL);
