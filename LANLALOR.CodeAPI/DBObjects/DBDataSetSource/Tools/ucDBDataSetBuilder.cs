@@ -183,10 +183,10 @@ namespace LANLALOR.CodeAPI.DBObjects.DBDataSetSource.Tools
         #endregion
 
         #region DataSet
+        DataColumn _column = new DataColumn();
         /// <summary>
         /// Stays null until New, Open or LoadFromStream assigns it.
         /// </summary>
-        DataColumn _column = new DataColumn();
         DataSet _dataSet = null;
         BindingSource _bsTables = new BindingSource();
 
