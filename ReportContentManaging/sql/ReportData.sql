@@ -1,4 +1,4 @@
--- 013 DataBaseDataManager: a report's streams (table name given to its constructor) and its child data managers.
+-- DataBaseDataManager: a report's streams (table name given to its constructor) and its child data managers.
 CREATE TABLE tbReportStreams (
 	flReportId int NOT NULL,
 	flDataManagerId int NOT NULL,
