@@ -433,7 +433,7 @@ namespace ReportContentManaging.Report.DataManager
 			// below even when saving failed, so the instance stays usable.
 			_zip.Dispose();
 			_zipStream.Dispose();
-			Exception ex1 = null;
+			Exception moveException = null;
 			if (exTmp == null)
 			{
 				var oldBackupFile = getTmpReportFile();
@@ -447,7 +447,7 @@ namespace ReportContentManaging.Report.DataManager
 				}
 				catch (Exception ex)
 				{
-					ex1 = ex;
+					moveException = ex;
 					//Если было удаление файла и не получилась запись - то откат не сработает и отчет потерян
 					//Если нет удаления - то все нормально
 					if (File.Exists(tmpFile))
@@ -466,8 +466,8 @@ namespace ReportContentManaging.Report.DataManager
 			// held by another program.
 			if (exTmp != null)
 				throw exTmp;
-			if (ex1 != null)
-				throw new Exception("Файл открыт в другой программе. Для сохранения необходимо закрыть другие экземпляры с этим отчетом. ", ex1);
+			if (moveException != null)
+				throw new Exception("Файл открыт в другой программе. Для сохранения необходимо закрыть другие экземпляры с этим отчетом. ", moveException);
 		}
 
 		private void saveDataToListFile()
@@ -621,9 +621,9 @@ namespace ReportContentManaging.Report.DataManager
 			ExportTo(dataManager, null);
 		}
 
-		private string getZipFullPath(string uri)
+		private string getZipFullPath(string entryName)
 		{
-			return _subfolderFullPath + uri;
+			return _subfolderFullPath + entryName;
 		}
 
 		private void loadDataFromChildManagersListFileIfPresent()

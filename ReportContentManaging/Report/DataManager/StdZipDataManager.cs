@@ -525,8 +525,8 @@ namespace ReportContentManaging.Report.DataManager
 
             using (Stream listFile = _zip.GetPart(uri).GetStream(FileMode.Open, FileAccess.Read))
             {
-                DataManagerIdToFolderNameInfo[] streamIds = (DataManagerIdToFolderNameInfo[])_serManagerIds.Deserialize(listFile);
-                foreach (DataManagerIdToFolderNameInfo itemInfo in streamIds)
+                DataManagerIdToFolderNameInfo[] managerIds = (DataManagerIdToFolderNameInfo[])_serManagerIds.Deserialize(listFile);
+                foreach (DataManagerIdToFolderNameInfo itemInfo in managerIds)
                 {
                     _dataManagersWithFolder.Add(itemInfo.ManagerId, itemInfo.FolderName);
                 }
@@ -538,16 +538,16 @@ namespace ReportContentManaging.Report.DataManager
         /// </summary>
         private void saveDataToChildManagersListFile()
         {
-            List<DataManagerIdToFolderNameInfo> streamIds = new List<DataManagerIdToFolderNameInfo>();
+            List<DataManagerIdToFolderNameInfo> managerIds = new List<DataManagerIdToFolderNameInfo>();
             foreach (KeyValuePair<string, string> keyValuePair in _dataManagersWithFolder)
             {
-                streamIds.Add(new DataManagerIdToFolderNameInfo(keyValuePair.Key, keyValuePair.Value));
+                managerIds.Add(new DataManagerIdToFolderNameInfo(keyValuePair.Key, keyValuePair.Value));
             }
 
 
             using (MemoryStream ms = new MemoryStream())
             {
-                _serManagerIds.Serialize(ms, streamIds.ToArray());
+                _serManagerIds.Serialize(ms, managerIds.ToArray());
                 ms.Position = 0;
 
                 writeZipStream(ms, ChildManagersListFileName);

@@ -608,13 +608,13 @@ namespace ReportContentManaging.Report.ItemsTree
 			Owner.Insert(Owner.IndexOf(this), clone);
 			clone.Icon = this.Icon;
 
-            foreach (NodeDataDescriptor sl in this.NodeStreams)
+            foreach (NodeDataDescriptor nodeStream in this.NodeStreams)
             {
-                clone.AllocateStream(sl.Id);
+                clone.AllocateStream(nodeStream.Id);
                 // A local copy for the anonymous method to capture in this pass.
-                NodeDataDescriptor stream = sl;
+                NodeDataDescriptor stream = nodeStream;
                 this.GetStreamData(
-                    sl.Id,
+                    nodeStream.Id,
                     delegate(Stream s)
                     {
                         clone.SetStreamData(stream.Id, s);

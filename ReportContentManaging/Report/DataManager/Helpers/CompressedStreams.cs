@@ -18,14 +18,14 @@ namespace ReportContentManaging.Report.DataManager.Helpers
             // Reads the header from offset 0, so the stream must be seekable; on any mismatch the
             // position is rewound to 0 so the reader sees the whole stream.
             s.Position = 0;
-            var a = new byte[_compressedSid.ToByteArray().Length];
-            var i = s.Read(a, 0, a.Length);
-            if (i != a.Length)
+            var header = new byte[_compressedSid.ToByteArray().Length];
+            var read = s.Read(header, 0, header.Length);
+            if (read != header.Length)
             {
                 s.Position = 0;
                 return false;
             }
-            var id = new Guid(a);
+            var id = new Guid(header);
             if (id != _compressedSid)
             {
                 s.Position = 0;
@@ -58,8 +58,8 @@ namespace ReportContentManaging.Report.DataManager.Helpers
             // ReadStream checks for.
             if (compress)
             {
-                var a = _compressedSid.ToByteArray();
-                dst.Write(a, 0, a.Length);
+                var marker = _compressedSid.ToByteArray();
+                dst.Write(marker, 0, marker.Length);
                 // The gzip stream must be disposed before dst is used again, because disposing
                 // writes the final gzip block.
                 using (var s = new GZipStream(dst, CompressionMode.Compress, true))
