@@ -611,13 +611,11 @@ namespace ReportContentManaging.Report.ItemsTree
             foreach (NodeDataDescriptor nodeStream in this.NodeStreams)
             {
                 clone.AllocateStream(nodeStream.Id);
-                // A local copy for the anonymous method to capture in this pass.
-                NodeDataDescriptor stream = nodeStream;
                 this.GetStreamData(
                     nodeStream.Id,
                     delegate(Stream s)
                     {
-                        clone.SetStreamData(stream.Id, s);
+                        clone.SetStreamData(nodeStream.Id, s);
                     }
                 );
             };
