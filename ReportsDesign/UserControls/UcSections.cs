@@ -149,7 +149,7 @@ namespace ReportsDesign.UserControls
 
 		private void AddElementToList( IReportSectionInfo section )
 		{
-			// The section Id is the image key, and line 151 also makes it the item key. Every
+			// The section Id is the image key, and item.Name below makes it the item key. Every
 			// Items[Id] lookup below relies on Ids being unique.
 			var item = new ListViewItem( new string[]{ 
                 section.Text, section.Description,

@@ -1,4 +1,4 @@
--- 015 PluginsDBPublicationManager and ReferencesDBPublicationManager: stored publications and the one row naming the current ones.
+-- PluginsDBPublicationManager and ReferencesDBPublicationManager: stored publications and the one row naming the current ones.
 CREATE TABLE tbCurrentPublicationIds (
 	flPluginsPublicationId int NULL,
 	flReferencesPublicationId int NULL
