@@ -52,10 +52,10 @@ namespace ReportsDesign.Storage.Publications
 
 		private Version GetNextBuildVersion()
 		{
-			var lastBuildInfoVersion = GetCurrentPublicationDescription();
-			if (lastBuildInfoVersion == null)
+			var currentDescription = GetCurrentPublicationDescription();
+			if (currentDescription == null)
 				return new Version(1, 0, 0, 0);
-			var version = lastBuildInfoVersion.Version;
+			var version = currentDescription.Version;
 			return new Version(version.Major, version.Minor, version.Build, version.Revision + 1);
 		}
 

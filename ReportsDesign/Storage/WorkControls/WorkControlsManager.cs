@@ -57,7 +57,7 @@ namespace ReportsDesign.Storage.WorkControls
             _linkedImages = new FolderLinkedImagesManager(_imagesDir);
             
             LoadWorkControlsInfo();
-            RunBackgroundTrashClean();
+            RunTrashClean();
         }
         
 
@@ -100,8 +100,8 @@ namespace ReportsDesign.Storage.WorkControls
         #endregion
 
 
-        #region Background TrashClean
-        private void RunBackgroundTrashClean()
+        #region TrashClean
+        private void RunTrashClean()
         {
             // Runs before the constructor returns: on a pool thread it could take the folder of an
             // install that is not yet in the list for trash.
