@@ -315,7 +315,7 @@ namespace ReportsDesign.Storage.Publications
                         continue;
 
                     // Если публикация скрыта на этом уровне
-                    if((int)projInfo.PublicationLevel<(int)pubLevel )
+                    if(projInfo.PublicationLevel<pubLevel )
                         continue;
 
                     // Если сборка скрыта для данного уровня публикаций - тоже нечего добавлять
