@@ -54,8 +54,7 @@ namespace ReportsDesign.UserControls
 			get
 			{
 				// The flag lives in the section Tag as serialized SectionExtendedInfo.
-				var extinfo = XmlStorer<SectionExtendedInfo>.TryLoadFrom(_section.Tag);
-				return extinfo.IncludeToPublication;
+				return XmlStorer<SectionExtendedInfo>.TryLoadFrom(_section.Tag).IncludeToPublication;
 			}
 
 			// Writes a fresh SectionExtendedInfo into the Tag, replacing whatever the Tag held

@@ -182,8 +182,7 @@ namespace ReportsDesign.Storage.DBPublication
         {
             using (SqlCommand connectionCommand = new SqlCommand())
             {
-                string selectedField=IdFieldName;
-                string command = GetCommandSelectPublicationField(selectedField);
+                string command = GetCommandSelectPublicationField(IdFieldName);
                 // The translator's connection, or a new one opened from the connection string.
                 SqlConnection con = initCommand(connectionCommand).Connection;
                 try
@@ -403,8 +402,7 @@ namespace ReportsDesign.Storage.DBPublication
         /// <returns></returns>
         public PublicationDescription GetPublicationDescription()
         {
-            string selectedName=InfoFieldName;
-            string command = GetCommandSelectPublicationField(selectedName);
+            string command = GetCommandSelectPublicationField(InfoFieldName);
             SqlCommand cmd = new SqlCommand(command);
             cmd = initCommand(cmd);
             try
@@ -437,8 +435,7 @@ namespace ReportsDesign.Storage.DBPublication
         {
             if (outputStream == null) throw new ArgumentNullException("outputStream");
 
-            string selectedName = ContentFieldName;
-            string command = GetCommandSelectPublicationField(selectedName);
+            string command = GetCommandSelectPublicationField(ContentFieldName);
             SqlCommand cmd = new SqlCommand(command);
             cmd = initCommand(cmd);
             try

@@ -91,8 +91,7 @@ namespace ReportsDesign.Storage.DBPublication
         {
             using (SqlCommand connectionCommand = new SqlCommand())
             {
-                string fieldName = IdFieldName;
-                string cmdSelectField = this.GetCommandSelectField(fieldName);
+                string cmdSelectField = this.GetCommandSelectField(IdFieldName);
                 // The translator's connection, or a new one opened from the connection string.
                 SqlConnection connection = initCommand(connectionCommand).Connection;
                 try
@@ -125,9 +124,8 @@ namespace ReportsDesign.Storage.DBPublication
             // Table and field names are inserted as bracketed identifiers, not parameters, so they
             // must be plain names. Example: "select [flId] from [tbReferencesPublications] inner
             // join [tbCurrentPublicationIds] on ...".
-            string cmdSelectField = string.Format("select [{0}] from [{1}] inner join [{2}] on [{1}].[{3}]=[{2}].[{4}]",
+            return string.Format("select [{0}] from [{1}] inner join [{2}] on [{1}].[{3}]=[{2}].[{4}]",
                 fieldName, table, publTable, idField, publField);
-            return cmdSelectField;
         }
 
         /// <summary>Метод подготавливает команду к выполнению: передает ее транслятору команд
@@ -153,8 +151,7 @@ namespace ReportsDesign.Storage.DBPublication
 
         public CompiledReferenceInfo GetCurrentReferencesInfo()
         {            
-            string fieldName = InfoFieldName;
-            string cmdSelectField = GetCommandSelectField(fieldName);
+            string cmdSelectField = GetCommandSelectField(InfoFieldName);
             SqlCommand cmd = new SqlCommand(cmdSelectField);
             cmd = initCommand(cmd);
             try
@@ -184,8 +181,7 @@ namespace ReportsDesign.Storage.DBPublication
             if (writeableStream == null)
                 throw new ArgumentNullException("writeableStream");
             
-            string fieldName = PacketFieldName;
-            string cmdSelectField = GetCommandSelectField(fieldName);
+            string cmdSelectField = GetCommandSelectField(PacketFieldName);
             SqlCommand cmd = new SqlCommand(cmdSelectField);
             cmd = initCommand(cmd);
             try
@@ -226,8 +222,7 @@ namespace ReportsDesign.Storage.DBPublication
                             {
                                 PacketManager.ExtractPacketToFolder(compiledReferencesPacketFile, unpacketed.DirectoryPath);
                                 CompiledReference reference = new CompiledReference(unpacketed.DirectoryPath);
-                                ICompiledReferenceInfo refInfo = reference.Info;
-                                CompiledReferenceInfo info = new CompiledReferenceInfo(refInfo);
+                                CompiledReferenceInfo info = new CompiledReferenceInfo(reference.Info);
 
                                 // The translator's connection, or a new one opened from the
                                 // connection string.

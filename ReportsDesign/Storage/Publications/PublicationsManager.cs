@@ -77,9 +77,7 @@ namespace ReportsDesign.Storage.Publications
 		private static string GetDirectoryHintNameFromDescription(PublicationDescription description)
 		{
 			Debug.Assert(description != null);
-			string directoryHintNameDate = description.Date.ToString("yyyy-MM-dd");
-			string directoryHintNameVersion = description.Version.ToString();
-			return directoryHintNameDate + " - v" + directoryHintNameVersion;
+			return description.Date.ToString("yyyy-MM-dd") + " - v" + description.Version.ToString();
 		}
 
 		public IPublicationDescription BuildCompiledPluginsPublication(string buildDescription,

@@ -241,8 +241,7 @@ namespace ReportsDesign.Storage.ReportProject
                                                         };
             foreach (ReportItemExtendedInfo eri in reportInfo.ExtendedItems)
             {
-                ReportItemExtendedInfo root = eri;
-                VisitAllElementWithSubElements(root, visitor);
+                VisitAllElementWithSubElements(eri, visitor);
             }
             return WorkControlIdsToInclude;
         }
@@ -455,8 +454,7 @@ namespace ReportsDesign.Storage.ReportProject
 
         public void CopyCompiledReportFileTo(string destFile, string reportId, PublicationLevel pubLevel)
         {
-            int i = getPublicationLevelBuildIndex(pubLevel, reportId);                        
-            CopyCompiledReportFileTo(destFile, reportId, i);
+            CopyCompiledReportFileTo(destFile, reportId, getPublicationLevelBuildIndex(pubLevel, reportId));
         }
         
         public void CopyCompiledReportFileTo(string destFile, string reportId, int buildIndex)

@@ -137,8 +137,7 @@ namespace ReportsDesign.Storage.WorkControls
             }
             usefulDir.Add(ImagesDirName);
 
-            string[] directories = Directory.GetDirectories(this.WorkControlsDirectory);
-            foreach (string dir in directories)
+            foreach (string dir in Directory.GetDirectories(this.WorkControlsDirectory))
             {
                 if (!usefulDir.Contains(Path.GetFileName(dir)))
                     FileSystemTools.SafelyRemoveDirectory(dir);
