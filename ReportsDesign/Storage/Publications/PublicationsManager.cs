@@ -52,10 +52,10 @@ namespace ReportsDesign.Storage.Publications
 
 		private Version GetNextBuildVersion()
 		{
-			var lastBuildInfoVersion = GetCurrentPublicationDescription();
-			if (lastBuildInfoVersion == null)
+			var currentDescription = GetCurrentPublicationDescription();
+			if (currentDescription == null)
 				return new Version(1, 0, 0, 0);
-			var version = lastBuildInfoVersion.Version;
+			var version = currentDescription.Version;
 			return new Version(version.Major, version.Minor, version.Build, version.Revision + 1);
 		}
 
@@ -77,9 +77,7 @@ namespace ReportsDesign.Storage.Publications
 		private static string GetDirectoryHintNameFromDescription(PublicationDescription description)
 		{
 			Debug.Assert(description != null);
-			string directoryHintNameDate = description.Date.ToString("yyyy-MM-dd");
-			string directoryHintNameVersion = description.Version.ToString();
-			return directoryHintNameDate + " - v" + directoryHintNameVersion;
+			return description.Date.ToString("yyyy-MM-dd") + " - v" + description.Version.ToString();
 		}
 
 		public IPublicationDescription BuildCompiledPluginsPublication(string buildDescription,
