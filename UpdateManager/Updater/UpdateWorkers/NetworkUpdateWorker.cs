@@ -162,7 +162,7 @@ namespace UpdateManager.Updater.UpdateWorkers
                 updateFileInfo.FileID = fileInfos[i].FileID;
                 updateFileInfo.FileName = fileInfos[i].FileName;
                 updateFileInfo.Hash = fileInfos[i].Hash;
-                updateFileInfo.OverrideMode = (FileOverrideMode)((int)fileInfos[i].OverrideMode == 0 ? 0 : 1);
+                updateFileInfo.OverrideMode = fileInfos[i].OverrideMode == ApplicationUpdateService.FileOverrideMode.Always ? FileOverrideMode.Always : FileOverrideMode.HashMismatch;
                 updateFileInfo.Path = fileInfos[i].Path;
 
                 resultList.Add(updateFileInfo);
