@@ -70,9 +70,8 @@ namespace UpdateManager
         public FrmStartup(out bool canStart)
         {
             canStart = true;
-            string eventName = UpdaterEventName;
             bool createdNew;
-            _event = new EventWaitHandle(false, EventResetMode.ManualReset, eventName, out createdNew);
+            _event = new EventWaitHandle(false, EventResetMode.ManualReset, UpdaterEventName, out createdNew);
             if (!createdNew)
             {
                 // A background launch never signals, so it cannot pull the running instance to the

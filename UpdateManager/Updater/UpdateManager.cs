@@ -235,8 +235,7 @@ namespace UpdateManager.Updater
             crctool.Init(global::UpdateManager.Communication.IO.Tools.CRCTool.CRCCode.CRC32);
             // One is added to the CRC, so the stored flHash values must be computed the same way
             // for an unchanged file to match.
-            long value = Convert.ToInt64(crctool.GetFastCRCTableCheckSum(fileName) + 1);
-            return value;
+            return Convert.ToInt64(crctool.GetFastCRCTableCheckSum(fileName) + 1);
         }
 
         private void fireUpdateActionChanged(ActionType actionType, string pathToFile)

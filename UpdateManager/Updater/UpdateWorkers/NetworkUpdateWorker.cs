@@ -96,9 +96,7 @@ namespace UpdateManager.Updater.UpdateWorkers
 
         private Version GetAssemblyVersion(string fileName)
         {
-            AssemblyName aname = AssemblyName.GetAssemblyName(fileName);
-
-            return aname.Version;
+            return AssemblyName.GetAssemblyName(fileName).Version;
         }
 
         /// <summary>
