@@ -1,4 +1,4 @@
--- 016 DataBaseUpdateWorker: an application's update version and its files (flHash is the file's CRC32 + 1).
+-- DataBaseUpdateWorker: an application's update version and its files (flHash is the file's CRC32 + 1).
 CREATE TABLE tbUpdate (
 	flID int NOT NULL PRIMARY KEY,
 	flApplication nvarchar(255) NOT NULL,
