@@ -22,24 +22,24 @@ namespace ProjectFramework.DBTools
         public static void UploadFile(string table, string dataColumn, string keyField, object rowId,
             string pathToFile, SqlConnection connection)
         {
-            using (var sqlStream = new FileStream(pathToFile, FileMode.Open, FileAccess.Read))
+            using (var fileStream = new FileStream(pathToFile, FileMode.Open, FileAccess.Read))
             {
                 var i = 0;
                 while (true)
                 {
                     // Bytes still unread, capped at BufferSize below; zero ends the loop, so an
                     // empty file sends nothing and creates no row.
-                    var i2 = (int)sqlStream.Length - (int)sqlStream.Position;
-                    if (i2 > BufferSize) i2 = BufferSize;
-                    if (i2 > 0)
+                    var chunkSize = (int)fileStream.Length - (int)fileStream.Position;
+                    if (chunkSize > BufferSize) chunkSize = BufferSize;
+                    if (chunkSize > 0)
                     {
-                        var numArray = new byte[i2];
-                        for (var index = 0; index < numArray.Length; index++)
-                            numArray[index] = (byte)sqlStream.ReadByte();
+                        var chunk = new byte[chunkSize];
+                        for (var index = 0; index < chunk.Length; index++)
+                            chunk[index] = (byte)fileStream.ReadByte();
                         // The first chunk inserts the row when none exists for rowId, or replaces
                         // the old content of the row; later chunks append to its end.
                         UpdateData(table, dataColumn, keyField, rowId,
-                            numArray, i, BufferSize, connection);
+                            chunk, i, BufferSize, connection);
                     }
                     else
                         break;
@@ -118,13 +118,13 @@ namespace ProjectFramework.DBTools
                 {
                     // Remaining bytes after i full chunks; for 20000 bytes, i = 2 leaves 3616 and
                     // i = 3 leaves a negative value that stops the loop.
-                    var i2 = fileLength - BufferSize * i;
-                    if (i2 > BufferSize) i2 = BufferSize;
-                    if (i2 > 0)
+                    var chunkSize = fileLength - BufferSize * i;
+                    if (chunkSize > BufferSize) chunkSize = BufferSize;
+                    if (chunkSize > 0)
                     {
                         var offset = BufferSize * i;
-                        fileStream.Write(ReadBytes(table, dataColumn, keyField, rowId, offset, i2, connection),
-                            0, i2);
+                        fileStream.Write(ReadBytes(table, dataColumn, keyField, rowId, offset, chunkSize, connection),
+                            0, chunkSize);
                     }
                     else
                         break;
