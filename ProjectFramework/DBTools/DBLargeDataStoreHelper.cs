@@ -144,8 +144,7 @@ namespace ProjectFramework.DBTools
             try
             {
                 cmd.Connection.Open();
-                var result = (byte[])cmd.ExecuteScalar();
-                return result;
+                return (byte[])cmd.ExecuteScalar();
             }
             finally
             {

@@ -58,8 +58,7 @@ namespace ProjectFramework.LinkedFiles
             if (string.IsNullOrEmpty(id))
                 return null;
 
-            string bareFileName = id;
-            string iconFile = IconFileFullPath(bareFileName);
+            string iconFile = IconFileFullPath(id);
             if (File.Exists(iconFile))
             {
                 try
