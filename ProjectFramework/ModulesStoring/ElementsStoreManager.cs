@@ -31,7 +31,7 @@ namespace ProjectFramework.ModulesStoring
 
             LoadElementsInfo();
 
-            RunBackgroundTrashClean();
+            RunTrashClean();
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace ProjectFramework.ModulesStoring
         #endregion
         #region Cleaning trash
 
-        private void RunBackgroundTrashClean()
+        private void RunTrashClean()
         {
             // Runs before the constructor returns: on a pool thread it could take the folder of an
             // install that is not yet in the list for trash.
@@ -118,12 +118,12 @@ namespace ProjectFramework.ModulesStoring
             {
                 existingElementsNames.Add(elementInfo.ModulesDirectory);
             }
-            string[] subDiretories = Directory.GetDirectories(RootDirectory);
-            foreach (string subDirecory in subDiretories)
+            string[] subDirectories = Directory.GetDirectories(RootDirectory);
+            foreach (string subDirectory in subDirectories)
             {
-                if (!existingElementsNames.Contains(Path.GetFileName(subDirecory)))
+                if (!existingElementsNames.Contains(Path.GetFileName(subDirectory)))
                 {
-                    FileSystemTools.SafelyRemoveDirectory(subDirecory);
+                    FileSystemTools.SafelyRemoveDirectory(subDirectory);
                 }
             }
         }
