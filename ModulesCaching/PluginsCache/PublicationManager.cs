@@ -19,7 +19,7 @@ namespace ModulesCaching.PluginsCache
         /// <summary>
         /// Имя файла для хранения информации об установленных пакетах
         /// </summary>
-        private const string DescritorFileName = "Descriptor.xml";
+        private const string DescriptorFileName = "Descriptor.xml";
         #endregion
 
         #region Fields
@@ -34,7 +34,7 @@ namespace ModulesCaching.PluginsCache
         {
             get
             {
-                return Path.Combine(_baseDirectory, DescritorFileName);
+                return Path.Combine(_baseDirectory, DescriptorFileName);
             }
         }
 
@@ -208,9 +208,9 @@ namespace ModulesCaching.PluginsCache
                 publication = new SinglePublication(directoryPath);
 
                 // Проверяем версию кэшированного пакета
-                var refreshIsneed = forceUpdate || !CachedPublicationIsActual(publication.PublicationDescription.Version) ;
+                var refreshIsNeeded = forceUpdate || !CachedPublicationIsActual(publication.PublicationDescription.Version) ;
                 // Данный пакет уже
-                if (!refreshIsneed)
+                if (!refreshIsNeeded)
                     throw new Exception("Список плагинов в актуальном состоянии и не требует обновления");
 
                 _cachedPublication = publication;
