@@ -83,8 +83,7 @@ namespace ModulesCaching.PluginsCache
 
                 try
                 {
-                    var packetInfo = new InstalledPlugin(packetDirectory);
-                    installedPackedInfo.Plugin = packetInfo;
+                    installedPackedInfo.Plugin = new InstalledPlugin(packetDirectory);
                 }
                 catch(Exception e)
                 {
