@@ -78,17 +78,17 @@ namespace ModulesCaching.PluginsCache
             
             for (var i = 0; i < installedPackets.Length; ++i)
             {
-                var installedPackedInfo = installedPackets[i];
-                var packetDirectory = getInstalledPacketDirectoryFullPath(installedPackedInfo.PacketDirectoryName);
+                var installedPacketInfo = installedPackets[i];
+                var packetDirectory = getInstalledPacketDirectoryFullPath(installedPacketInfo.PacketDirectoryName);
 
                 try
                 {
-                    installedPackedInfo.Plugin = new InstalledPlugin(packetDirectory);
+                    installedPacketInfo.Plugin = new InstalledPlugin(packetDirectory);
                 }
                 catch(Exception e)
                 {
-                    Trace.WriteLine("Не удалось загрузить информацию о шаблоне с Id = " + installedPackedInfo.PluginId + " : " + e);
-                    _installedPackets.Remove(installedPackedInfo);
+                    Trace.WriteLine("Не удалось загрузить информацию о шаблоне с Id = " + installedPacketInfo.PluginId + " : " + e);
+                    _installedPackets.Remove(installedPacketInfo);
                 }
             }
         }
