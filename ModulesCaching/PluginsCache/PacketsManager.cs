@@ -112,16 +112,68 @@ namespace ModulesCaching.PluginsCache
 
         #region Events
 
+        private InstalledPluginsListChangedDelegate pluginInstalled;
+        private InstalledPluginsListChangedDelegate pluginUninstalling;
+        private PluginUninstalledDelegate pluginUninstalled;
+
         /// <summary>
         /// Возникает при установке нового шаблона
         /// </summary>
-        public event InstalledPluginsListChangedDelegate PluginInstalled;
+        public event InstalledPluginsListChangedDelegate PluginInstalled
+        {
+            add
+            {
+                InstalledPluginsListChangedDelegate oldValue, originalValue;
+                do
+                {
+                    originalValue = pluginInstalled;
+                    InstalledPluginsListChangedDelegate newValue = (InstalledPluginsListChangedDelegate)System.Delegate.Combine(originalValue, value);
+                    oldValue = System.Threading.Interlocked.CompareExchange(ref pluginInstalled, newValue, originalValue);
+                }
+                while (oldValue != originalValue);
+            }
+            remove
+            {
+                InstalledPluginsListChangedDelegate oldValue, originalValue;
+                do
+                {
+                    originalValue = pluginInstalled;
+                    InstalledPluginsListChangedDelegate newValue = (InstalledPluginsListChangedDelegate)System.Delegate.Remove(originalValue, value);
+                    oldValue = System.Threading.Interlocked.CompareExchange(ref pluginInstalled, newValue, originalValue);
+                }
+                while (oldValue != originalValue);
+            }
+        }
 
 
         /// <summary>
         /// Возникает перед удалением плагина
         /// </summary>
-        public event InstalledPluginsListChangedDelegate PluginUninstalling;
+        public event InstalledPluginsListChangedDelegate PluginUninstalling
+        {
+            add
+            {
+                InstalledPluginsListChangedDelegate oldValue, originalValue;
+                do
+                {
+                    originalValue = pluginUninstalling;
+                    InstalledPluginsListChangedDelegate newValue = (InstalledPluginsListChangedDelegate)System.Delegate.Combine(originalValue, value);
+                    oldValue = System.Threading.Interlocked.CompareExchange(ref pluginUninstalling, newValue, originalValue);
+                }
+                while (oldValue != originalValue);
+            }
+            remove
+            {
+                InstalledPluginsListChangedDelegate oldValue, originalValue;
+                do
+                {
+                    originalValue = pluginUninstalling;
+                    InstalledPluginsListChangedDelegate newValue = (InstalledPluginsListChangedDelegate)System.Delegate.Remove(originalValue, value);
+                    oldValue = System.Threading.Interlocked.CompareExchange(ref pluginUninstalling, newValue, originalValue);
+                }
+                while (oldValue != originalValue);
+            }
+        }
 
 
 
@@ -129,7 +181,31 @@ namespace ModulesCaching.PluginsCache
         /// <summary>
         /// Возникает после удаления плагина
         /// </summary>
-        public event PluginUninstalledDelegate PluginUninstalled;
+        public event PluginUninstalledDelegate PluginUninstalled
+        {
+            add
+            {
+                PluginUninstalledDelegate oldValue, originalValue;
+                do
+                {
+                    originalValue = pluginUninstalled;
+                    PluginUninstalledDelegate newValue = (PluginUninstalledDelegate)System.Delegate.Combine(originalValue, value);
+                    oldValue = System.Threading.Interlocked.CompareExchange(ref pluginUninstalled, newValue, originalValue);
+                }
+                while (oldValue != originalValue);
+            }
+            remove
+            {
+                PluginUninstalledDelegate oldValue, originalValue;
+                do
+                {
+                    originalValue = pluginUninstalled;
+                    PluginUninstalledDelegate newValue = (PluginUninstalledDelegate)System.Delegate.Remove(originalValue, value);
+                    oldValue = System.Threading.Interlocked.CompareExchange(ref pluginUninstalled, newValue, originalValue);
+                }
+                while (oldValue != originalValue);
+            }
+        }
 
         #endregion
 
@@ -138,22 +214,22 @@ namespace ModulesCaching.PluginsCache
         {
             Debug.Assert(plugin != null);
 
-            if (PluginInstalled != null)
-                PluginInstalled(this, new InstalledPluginsListChangedEventArgs(plugin));
+            if (pluginInstalled != null)
+                pluginInstalled(this, new InstalledPluginsListChangedEventArgs(plugin));
         }
 
         private void firePluginUninstalling(InstalledPlugin plugin)
         {
             Debug.Assert(plugin != null);
 
-            if (PluginUninstalling != null)
-                PluginUninstalling(this, new InstalledPluginsListChangedEventArgs(plugin));
+            if (pluginUninstalling != null)
+                pluginUninstalling(this, new InstalledPluginsListChangedEventArgs(plugin));
         }
 
         private void firePluginUninstalled(string pluginId)
         {
-            if (PluginUninstalled != null)
-                PluginUninstalled(this, new PluginUninstalledEventArgs(pluginId));
+            if (pluginUninstalled != null)
+                pluginUninstalled(this, new PluginUninstalledEventArgs(pluginId));
         }
         #endregion
 
