@@ -55,13 +55,13 @@ namespace AttachedReports {
 
 		private void calculateControlState() {
 			
-			bool reportIsPresent = (_reportsHost != null);
+			bool hostIsPresent = (_reportsHost != null);
 			
 			// With no host or no data manager the panel is treated as read-only, so the
 			// constructor call leaves every edit button disabled until both are attached.
-			bool isReadonly = ((reportIsPresent && (_dataManager != null)) ? _dataManager.IsReadonly : true);
+			bool isReadonly = ((hostIsPresent && (_dataManager != null)) ? _dataManager.IsReadonly : true);
 
-			bool reportAttached = reportIsPresent && _reportsHost.ReportAttached(_hostState);
+			bool reportAttached = hostIsPresent && _reportsHost.ReportAttached(_hostState);
 			
 			// New and import stay off once a report is attached, which keeps at most one report
 			// per item from this panel.
