@@ -249,13 +249,12 @@ namespace AttachedReports {
 		}
 
 		private static string getInsertReportInfoSql() {
-			string sql = string.Format(InsertReportInfoSqlStr,
+			return string.Format(InsertReportInfoSqlStr,
 				TbAttachedReportInfo,//0
                 FlReportId,//1
 				FlNodeId, //2
                 FlReportName,//3
 				FlReportInfo);//4
-			return sql;
 		}
 
 		private const string InsertReportInfoSqlStr =
