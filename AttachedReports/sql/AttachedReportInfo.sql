@@ -1,4 +1,4 @@
--- 001 ucAttachedReport.SaveInfoToDB: name and description of a report attached to a node of a stored report.
+-- ucAttachedReport.SaveInfoToDB: name and description of a report attached to a node of a stored report.
 CREATE TABLE tbAttachedReportInfo (
 	flReportId int NOT NULL,
 	flNodeId nvarchar(255) NOT NULL,
