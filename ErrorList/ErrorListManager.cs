@@ -439,8 +439,7 @@ namespace ErrorList
             _failedMembers.Add(member);
             // Just appended, so this is the last index and the row is added at the bottom of the
             // list.
-            int i = _failedMembers.LastIndexOf(member);
-            AddFailedConditionGridRow(i);
+            AddFailedConditionGridRow(_failedMembers.LastIndexOf(member));
         }
 
         private void ProcessRemovingMember(IErrorListMember member)
