@@ -140,10 +140,9 @@ namespace ReportPluginInstall.BuildInfo
                     string[] parts = value.Split(new char[] { VersionDelimChar }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 0; i < parts.Length; ++i)
                     {
-                        string verStr = parts[i];
                         // One malformed entry throws here, before the list is touched, so the old
                         // list stays whole.
-                        versions.Add(new Version(verStr));
+                        versions.Add(new Version(parts[i]));
                     }
                 }
 
