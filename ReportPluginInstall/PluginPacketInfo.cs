@@ -253,9 +253,9 @@ namespace ReportPluginInstall
         {
             // FileMode.Create overwrites an existing file; if serializing throws, the file may be
             // left part-written.
-            using ( FileStream inStream = new FileStream( fileName, FileMode.Create ) )
+            using ( FileStream outStream = new FileStream( fileName, FileMode.Create ) )
             {
-                ser.Serialize( inStream, this );
+                ser.Serialize( outStream, this );
             }
         }
 
