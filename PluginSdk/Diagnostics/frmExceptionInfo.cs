@@ -141,8 +141,7 @@ namespace PluginSdk.Diagnostics
         private static void ApplicationUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             // ExceptionObject may not be an Exception; in that case the dialog shows NoDataText.
-            Exception ex = e.ExceptionObject as Exception;
-            Show(ex, true);
+            Show(e.ExceptionObject as Exception, true);
         }
 
         private void SetDetailsVisible(bool visible)

@@ -218,9 +218,7 @@ namespace PluginSdk.Persistance
             var fileExtension = extensionWithPoint ?? string.Empty;
             // Only the bare name is returned, not a full path; the caller must combine it with
             // parentDirectory.
-            string freeFileName = CommonTools.GetUniqueName(GetCleanFileSystemEntryName(prefixHint), name => File.Exists(Path.Combine(parentDirectory, name) + fileExtension)) + fileExtension;
-            
-            return freeFileName;
+            return CommonTools.GetUniqueName(GetCleanFileSystemEntryName(prefixHint), name => File.Exists(Path.Combine(parentDirectory, name) + fileExtension)) + fileExtension;
         }
     }
 }

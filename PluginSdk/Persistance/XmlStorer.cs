@@ -37,8 +37,7 @@ namespace PluginSdk.Persistance
                 _ser.Serialize(ms, obj);
                 ms.Position = 0;
                 // Reads from the start, as Position was reset after writing.
-                TextReader tr = new StreamReader(ms);
-                xml = tr.ReadToEnd();
+                xml = new StreamReader(ms).ReadToEnd();
             }
         }
 

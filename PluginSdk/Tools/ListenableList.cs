@@ -121,8 +121,7 @@ namespace PluginSdk.Tools
         public new void RemoveAt(int index)
         {
             // Reads through the indexer first, so an invalid index throws before any event.
-            var item = this[index];
-            ProcessRemovingItem(item);
+            ProcessRemovingItem(this[index]);
             base.RemoveAt(index);
         }
 
