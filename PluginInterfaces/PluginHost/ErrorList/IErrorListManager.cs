@@ -11,7 +11,7 @@ namespace PluginInterfaces.PluginHost.ErrorList
 		bool RegisterMember(IErrorListMember member);
 		bool UnregisterMember(IErrorListMember member);
 		/// <summary>
-		/// Members call this after their level or description changes so the list refreshes.
+		/// Members call this after their Failed state is set so the list refreshes.
 		/// </summary>
 		void MemberStatusChanged(IErrorListMember member);
 		void ActivateControl(Control ctrl);
